@@ -114,6 +114,16 @@ namespace PurgeServer
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(15)]
         public virtual extern int GetLineAllocSpace([In] int parChannelNumber, [In] int parLineNumber);
+
+        public virtual extern event IPurgeEvents_PurgeLineEventHandler PurgeLine;
+
+        public virtual extern event IPurgeEvents_PurgeDriveEventHandler PurgeDrive;
+
+        public virtual extern event IPurgeEvents_PurgeEventHandler Purge;
+
+        public virtual extern event IPurgeEvents_PurgeDrivesNumberEventHandler PurgeDrivesNumber;
+
+        public virtual extern event IPurgeEvents_PurgeLinesNumberEventHandler PurgeLinesNumber;
     }
 
     /// <summary>
@@ -582,6 +592,16 @@ namespace PurgeServer
             }
         }
         
+        event IPurgeEvents_PurgeLineEventHandler IPurgeEvents_Event.PurgeLine { add { add_PurgeLine(value); } remove { remove_PurgeLine(value); } }
+
+        event IPurgeEvents_PurgeDriveEventHandler IPurgeEvents_Event.PurgeDrive { add { add_PurgeDrive(value); } remove { remove_PurgeDrive(value); } }
+
+        event IPurgeEvents_PurgeEventHandler IPurgeEvents_Event.Purge { add { add_Purge(value); } remove { remove_Purge(value); } }
+
+        event IPurgeEvents_PurgeDrivesNumberEventHandler IPurgeEvents_Event.PurgeDrivesNumber { add { add_PurgeDrivesNumber(value); } remove { remove_PurgeDrivesNumber(value); } }
+
+        event IPurgeEvents_PurgeLinesNumberEventHandler IPurgeEvents_Event.PurgeLinesNumber { add { add_PurgeLinesNumber(value); } remove { remove_PurgeLinesNumber(value); } }
+
         public IPurgeEvents_EventProvider(object A_1) {
             // The container is held only weakly, so this provider does not keep the COM object
             // alive. Init relies on Target still being the live object when the first handler is
@@ -590,7 +610,6 @@ namespace PurgeServer
         }
         
         public void Dispose() {
-            this.Finalize();
             System.GC.SuppressFinalize(this);
         }
     }
@@ -711,6 +730,28 @@ namespace PurgeServer
         [DispId(15)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         int GetLineAllocSpace([In] int parChannelNumber, [In] int parLineNumber);
+    }
+    /// <summary>
+    ///Events of the source interface IPurgeEvents
+    ///</summary>
+    [ComEventInterface(typeof(IPurgeEvents), typeof(IPurgeEvents_EventProvider))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
+    [ComVisible(false)]
+    public interface IPurgeEvents_Event {
+        event IPurgeEvents_PurgeLineEventHandler PurgeLine;
+        event IPurgeEvents_PurgeDriveEventHandler PurgeDrive;
+        event IPurgeEvents_PurgeEventHandler Purge;
+        event IPurgeEvents_PurgeDrivesNumberEventHandler PurgeDrivesNumber;
+        event IPurgeEvents_PurgeLinesNumberEventHandler PurgeLinesNumber;
+    }
+
+    /// <summary>
+    ///Coclass interface of CPurgeInstanceClass
+    ///</summary>
+    [ComImport()]
+    [Guid("E6AB6202-05B0-4326-B529-80A62D589153")]
+    [CoClass(typeof(CPurgeInstanceClass))]
+    public interface CPurgeInstance : IPurgeInstance, IPurgeEvents_Event {
     }
     #pragma warning restore 1591
 }

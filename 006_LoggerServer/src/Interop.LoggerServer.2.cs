@@ -273,5 +273,49 @@ namespace LoggerServer
     /// </summary>
     [ComVisible(false)]
     public delegate void IReflectionEvents_AllocatedSpaceEventHandler([In()] [MarshalAs(UnmanagedType.I4)] int parChannelNumber, [In()] [MarshalAs(UnmanagedType.R8)] double AllocatedSpace, [In()] [MarshalAs(UnmanagedType.I1)] sbyte DiskLatter);
+
+    [ComVisible(false)]
+    public delegate void IReflectionEvents_VoxModeEventHandler([In()] [MarshalAs(UnmanagedType.I4)] int parChannelNumber, [In()] [MarshalAs(UnmanagedType.I4)] int parLineNumber, [In()] [MarshalAs(UnmanagedType.BStr)] string parVoxMode);
+
+    [ComVisible(false)]
+    public delegate void IReflectionEvents_ChannelInfoEventHandler([In()] [MarshalAs(UnmanagedType.I4)] int parChannelNumber, [In()] [MarshalAs(UnmanagedType.BStr)] string parChannelInfo);
+
+    [ComVisible(false)]
+    public delegate void IReflectionEvents_LocalPathEventHandler([In()] [MarshalAs(UnmanagedType.I4)] int parChannelNumber, [In()] [MarshalAs(UnmanagedType.BStr)] string parLocalPath);
+
+    [ComVisible(false)]
+    public delegate void IReflectionEvents_LineNameEventHandler([In()] [MarshalAs(UnmanagedType.I4)] int parChannelNumber, [In()] [MarshalAs(UnmanagedType.I4)] int parLineNumber, [In()] [MarshalAs(UnmanagedType.BStr)] string parLineName);
+
+    [ComVisible(false)]
+    public delegate void IReflectionEvents_LevelArrayEventHandler([In()] [MarshalAs(UnmanagedType.I4)] int parChannelNumber, [In()] [MarshalAs(UnmanagedType.Struct)] object parLevel);
+
+    /// <summary>
+    /// Managed events of the source interface IReflectionEvents; the provider advises the server's
+    /// connection point for them.
+    /// </summary>
+    [ComEventInterface(typeof(IReflectionEvents), typeof(IReflectionEvents_EventProvider))]
+    [TypeLibType(TypeLibTypeFlags.FHidden)]
+    [ComVisible(false)]
+    public interface IReflectionEvents_Event
+    {
+        event IReflectionEvents_LevelEventHandler Level;
+        event IReflectionEvents_TrigerLevelEventHandler TrigerLevel;
+        event IReflectionEvents_VoxModeEventHandler VoxMode;
+        event IReflectionEvents_ChannelInfoEventHandler ChannelInfo;
+        event IReflectionEvents_AllocatedSpaceEventHandler AllocatedSpace;
+        event IReflectionEvents_LocalPathEventHandler LocalPath;
+        event IReflectionEvents_LineNameEventHandler LineName;
+        event IReflectionEvents_LevelArrayEventHandler LevelArray;
+    }
+
+    /// <summary>
+    /// Coclass interface of CRealTimeLoggerClass: the logger's methods and its events.
+    /// </summary>
+    [ComImport()]
+    [Guid("6FD09B80-3CF7-4E17-8C4D-EA52D7CCCC49")]
+    [CoClass(typeof(CRealTimeLoggerClass))]
+    public interface CRealTimeLogger : IRealTimeLogger, IReflectionEvents_Event
+    {
+    }
 }
 #pragma warning restore 1591
