@@ -35,8 +35,9 @@ namespace BraneNo
             try
             {
                 // Services start in the system directory, so this must come before the remoting
-                // setup for its relative config name to resolve beside the executable.
-                Directory.SetCurrentDirectory(Application.StartupPath);
+                // setup for its relative config name to resolve beside the executable. The
+                // assembly's own folder, as under mono-service the startup path is mono-service's.
+                Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(BraneNo).Assembly.Location));
             }
             catch (Exception e)
             {
@@ -108,11 +109,14 @@ namespace BraneNo
         /// <summary>
         /// The main entry point for the process
         /// </summary>
-        static void Main()
+        static void Main(string[] parArgs)
         {
             // Element 0 is the executable path, so a length above 1 means a switch was given; only
-            // the first switch is checked, case-insensitively.
-            string[] cmdArgs = Environment.GetCommandLineArgs();
+            // the first switch is checked, case-insensitively. Built from Main's own arguments, as
+            // the process command line under mono-service also holds mono-service's options.
+            string[] cmdArgs = new string[parArgs.Length + 1];
+            cmdArgs[0] = typeof(BraneNo).Assembly.Location;
+            parArgs.CopyTo(cmdArgs, 1);
             if (cmdArgs.Length > 1)
             {
                 if (cmdArgs[1].ToLower() == "-install" || cmdArgs[1].ToLower() == "/install")
