@@ -52,15 +52,28 @@ namespace WellavexTests
 			public void Connected(string parConnectionName) { }
 		}
 
-		static ConfigurationTests()
+		private static bool prvPublished = false;
+
+		/// <summary>
+		/// Starts the configuration service over the given INI text in parDir and publishes
+		/// RemoteLoggerConfig on Loopback.Url (once per test run: a URI is registered only once).
+		/// Other test classes that need the configuration service call this too.
+		/// </summary>
+		public static void StartConfigurationService(string parDir, string parIni)
 		{
-			RemotingConfiguration.RegisterWellKnownServiceType(typeof(ConfigPluginConnection.RemoteLoggerConfig), "BelleVel/RemoteLoggerConfig", WellKnownObjectMode.Singleton);
+			lock (typeof(ConfigurationTests))
+			{
+				if (!prvPublished)
+					RemotingConfiguration.RegisterWellKnownServiceType(typeof(ConfigPluginConnection.RemoteLoggerConfig), "BelleVel/RemoteLoggerConfig", WellKnownObjectMode.Singleton);
+				prvPublished = true;
+			}
+			File.WriteAllText(Path.Combine(parDir, "BelleVelWinService.ini"), parIni);
+			new MainServiceThread();
 		}
 
 		private static void Start(string parDir)
 		{
-			File.WriteAllText(Path.Combine(parDir, "BelleVelWinService.ini"), Ini);
-			new MainServiceThread();
+			StartConfigurationService(parDir, Ini);
 		}
 
 		private static ConfigPluginConnection.ConfigPluginConnection Connect(params IPlugin[] parPlugins)
