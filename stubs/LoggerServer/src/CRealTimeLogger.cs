@@ -32,7 +32,8 @@ namespace LoggerServerStub
         private const int prvLevelPeriod = 200;
 
         private string prvIniPath;
-        private DateTime prvIniTime;
+        // The text last read: compared on every tick, as two writes may share a file time.
+        private string prvIniText;
         // Replaced as a whole on every reading, so a reader holding the old list sees one INI state.
         private List<List<LineInfo>> prvChannels = new List<List<LineInfo>>();
         private KeyDataCollection prvLogger;
@@ -52,17 +53,16 @@ namespace LoggerServerStub
         public CRealTimeLogger()
         {
             prvIniPath = Path.Combine(Directory.GetCurrentDirectory(), "BelleVelWinService.ini");
-            prvReadIni();
+            prvReadIni(File.ReadAllText(prvIniPath));
         }
 
         /// <summary>
         /// Reads the lines: every LineNN section, grouped by its 1-based Channel key, in section
         /// name order. A line's local path is its folder, StoragePathK folder/section name.
         /// </summary>
-        private void prvReadIni()
+        private void prvReadIni(string parText)
         {
-            DateTime locTime = File.GetLastWriteTimeUtc(prvIniPath);
-            IniData locData = new FileIniDataParser().ReadFile(prvIniPath);
+            IniData locData = new FileIniDataParser().Parser.Parse(parText);
             string locIniFolder = Path.GetDirectoryName(prvIniPath);
             List<string> locSections = new List<string>();
             foreach (SectionData locSection in locData.Sections)
@@ -90,7 +90,7 @@ namespace LoggerServerStub
             List<List<LineInfo>> locOld = prvChannels;
             prvLogger = locLogger;
             prvChannels = locChannels;
-            prvIniTime = locTime;
+            prvIniText = parText;
 
             // Lines present before and after keep their level; changed settings are announced.
             for (int locCh = 0; locCh < locChannels.Count && locCh < locOld.Count; locCh++)
@@ -115,16 +115,15 @@ namespace LoggerServerStub
                 return;
             try
             {
-                if (File.GetLastWriteTimeUtc(prvIniPath) != prvIniTime)
+                try
                 {
-                    try
-                    {
-                        prvReadIni();
-                    }
-                    catch (Exception)
-                    {
-                        // Half written or unreadable: the old lines stay and the next tick reads again.
-                    }
+                    string locText = File.ReadAllText(prvIniPath);
+                    if (locText != prvIniText)
+                        prvReadIni(locText);
+                }
+                catch (Exception)
+                {
+                    // Half written or unreadable: the old lines stay and the next tick reads again.
                 }
                 float locMin = GetVuLevelMin();
                 float locMax = locMin + GetVuLevelRange();
