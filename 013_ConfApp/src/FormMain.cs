@@ -61,6 +61,7 @@ namespace ConfApp
 		}
 		bool prvRun = true;
 		bool prvEndSession = false;
+		bool prvExit = false;
 
 		public bool prvFirstShown = false;
 		public FormMain()
@@ -1120,6 +1121,7 @@ namespace ConfApp
 
 		private void menuItemExit_Click(object sender, System.EventArgs e)
 		{
+			prvExit = true;
 			Application.Exit();
 		}
 
@@ -1148,7 +1150,10 @@ namespace ConfApp
 		{
 			// Closing the window only hides it to the tray. The close is cancelled unless Windows
 			// is ending the session, so the real way out is Application.Exit from the Exit menu
-			// items.
+			// items. Mono's Application.Exit raises Closing as well (.NET raises only FormClosing),
+			// so an Exit passes untouched.
+			if(prvExit)
+				return;
 			if(!prvEndSession)
 				e.Cancel = true;
 			this.Visible = false;
