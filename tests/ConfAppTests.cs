@@ -1,0 +1,202 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using ConfApp;
+using vbAccelerator.Components.ListBarControl;
+using Xunit;
+
+namespace WellavexTests
+{
+	/// <summary>
+	/// ConfApp's settings, its main window loading the plug-ins of plugin.cfg (ConfigPlugin, whose
+	/// service is the configuration service published on the loopback channel) and the list bar.
+	/// </summary>
+	public class ConfAppTests
+	{
+		[Fact]
+		public void SettingsAreWrittenAndReadBackWithAHostAndItsPlugins()
+		{
+			TempFolder.Run(dir =>
+			{
+				Assert.Null(ConfAppSettings.pubReadSettings());
+				ConfAppSettings locSettings = new ConfAppSettings();
+				locSettings.pubVisible = false;
+				HostInfo locHost = (HostInfo)locSettings.pubHostsInfo[locSettings.pubFindHost()];
+				locHost.pubPluginName = "ConfigPlugin";
+				PluginInfo locPlugin = (PluginInfo)locHost.pubPluginsInfo[locHost.pubFindPlugin("ConfigPlugin")];
+				locPlugin.pubPort = "9000";
+				locPlugin.pubSize.Width = 640;
+				locPlugin.pubLocation.Y = 50;
+				locHost.pubFindPlugin("EventPlugin");
+				((PluginInfo)locHost.pubPluginsInfo[1]).pubEnable = false;
+				locSettings.pubWriteSettings();
+
+				ConfAppSettings locRead = (ConfAppSettings)ConfAppSettings.pubReadSettings();
+				Assert.False(locRead.pubVisible);
+				HostInfo locReadHost = (HostInfo)locRead.pubHostsInfo[locRead.pubFindHost()];
+				Assert.Equal("localhost", locReadHost.pubAddress);
+				Assert.Equal(2, locReadHost.pubPluginsInfo.Count);
+				PluginInfo locReadPlugin = (PluginInfo)locReadHost.pubPluginsInfo[locReadHost.pubFindPlugin()];
+				Assert.Equal("ConfigPlugin", locReadPlugin.pubName);
+				Assert.Equal("9000", locReadPlugin.pubPort);
+				Assert.Equal(640, locReadPlugin.pubSize.Width);
+				Assert.Equal(50, locReadPlugin.pubLocation.Y);
+				Assert.False(((PluginInfo)locReadHost.pubPluginsInfo[1]).pubEnable);
+			});
+		}
+
+		[Fact]
+		public void HostsAndPluginsAreFoundOrAdded()
+		{
+			ConfAppSettings locSettings = new ConfAppSettings();
+			Assert.Equal(0, locSettings.pubFindHost());
+			Assert.Equal(0, locSettings.pubFindHost("localhost"));
+			Assert.Equal(1, locSettings.pubFindHost("logger2"));
+			Assert.Equal(2, locSettings.pubHostsInfo.Count);
+
+			HostInfo locHost = (HostInfo)locSettings.pubHostsInfo[0];
+			Assert.Equal(-1, locHost.pubFindPlugin());
+			Assert.Equal(0, locHost.pubFindPlugin("EventPlugin"));
+			Assert.Equal(1, locHost.pubFindPlugin("ConfigPlugin"));
+			Assert.Equal(0, locHost.pubFindPlugin("EventPlugin"));
+			locHost.pubPluginName = "ConfigPlugin";
+			Assert.Equal(1, locHost.pubFindPlugin());
+			locHost.pubPluginName = "PurgePlugin";
+			Assert.Equal(-1, locHost.pubFindPlugin());
+			Assert.Equal(2, locHost.pubPluginsInfo.Count);
+		}
+
+		[Fact]
+		public void ConnectionsDialogEditsCopiesThatTellTheirChanges()
+		{
+			ConfAppSettings locSettings = new ConfAppSettings();
+			HostInfo locHost = (HostInfo)locSettings.pubHostsInfo[locSettings.pubFindHost()];
+			((PluginInfo)locHost.pubPluginsInfo[locHost.pubFindPlugin("ConfigPlugin")]).pubSetPresent(true);
+			locHost.pubFindPlugin("Gone");
+			using (ConnectionConfig locDialog = new ConnectionConfig(locSettings))
+			{
+				TreeNode locHostNode = locDialog.pubPluginTreeView.Nodes[0];
+				Assert.Single(locHostNode.Nodes);
+				HostInfo locHostCopy = (HostInfo)locHostNode.Tag;
+				PluginInfo locPluginCopy = (PluginInfo)locHostNode.Nodes[0].Tag;
+				Assert.False(locHostCopy.pubIsChanged() || locPluginCopy.pubIsChanged());
+				locHostCopy.pubAddress = "logger2";
+				locPluginCopy.pubPort = "9000";
+				Assert.True(locHostCopy.pubIsChanged() && locPluginCopy.pubIsChanged());
+				Assert.Equal("localhost", locHost.pubAddress);
+				Assert.Null(((PluginInfo)locHost.pubPluginsInfo[0]).pubPort);
+			}
+		}
+
+		private static T Field<T>(object parObject, string parName)
+		{
+			return (T)parObject.GetType().GetField(parName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(parObject);
+		}
+
+		/// <summary>
+		/// Runs the main window in a temporary folder holding plugin.cfg with ConfigPlugin, a
+		/// remoting file without channels (the test run has its own) and settings that give
+		/// ConfigPlugin the port.
+		/// </summary>
+		private static void RunFormMain(int parPort, Action<FormMain, FormMain.PluginDescriptor> parBody)
+		{
+			TempFolder.Run(dir =>
+			{
+				ConfigurationTests.StartConfigurationService(dir, "[system]\nStoragePath1=Storage1\n[Line01]\nMode=continuous\n");
+				File.WriteAllText(Path.Combine(dir, "plugin.cfg"), "# plug-ins\nConfigPlugin\n");
+				File.WriteAllText(Path.Combine(dir, "ConfApp.exe.config"), "<configuration/>");
+				ConfAppSettings locSettings = new ConfAppSettings();
+				HostInfo locHost = (HostInfo)locSettings.pubHostsInfo[locSettings.pubFindHost()];
+				((PluginInfo)locHost.pubPluginsInfo[locHost.pubFindPlugin("ConfigPlugin")]).pubPort = parPort.ToString();
+				locSettings.pubWriteSettings();
+				FormMain locForm = new FormMain();
+				try
+				{
+					ListBar locListBar = Field<ListBar>(locForm, "lbPlugin");
+					Assert.Single(locListBar.Groups);
+					Assert.Single(locListBar.SelectedGroup.Items);
+					ListBarItem locItem = locListBar.SelectedGroup.Items[0];
+					Assert.True(locItem.Selected);
+					parBody(locForm, (FormMain.PluginDescriptor)locItem.Tag);
+				}
+				finally
+				{
+					locForm.Dispose();
+				}
+			});
+		}
+
+		private static void PumpUntil(Func<bool> parCondition)
+		{
+			DateTime locEnd = DateTime.Now.AddSeconds(15);
+			while (!parCondition() && DateTime.Now < locEnd)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+			Assert.True(parCondition());
+		}
+
+		[Fact]
+		public void PluginOfPluginCfgIsLoadedWithItsPanelAndShowsItsControlOnceConnected()
+		{
+			int locPort = new Uri(Loopback.Url).Port;
+			RunFormMain(locPort, (locForm, locDscr) =>
+			{
+				Assert.Equal("ConfigPlugin", locDscr.pubPluginName);
+				Assert.Same(Field<Panel>(locForm, "pPlugin"), locDscr.pubPanel.Parent);
+				Assert.True(locDscr.pubPanel.Visible);
+				Assert.Equal("Connecting to ConfigPlugin plugin on the server ...", locDscr.prvUnableToConnectToServerLabel.Text);
+
+				PumpUntil(() => locDscr.pubControlPlugin != null);
+				Assert.True(locDscr.pubConnected);
+				Assert.Same(locDscr.pubPanel, locDscr.pubControlPlugin.Parent);
+				Assert.False(locDscr.prvUnableToConnectToServerLabel.Visible);
+				Assert.Equal("WELLAVEX Services are working properly", Field<NotifyIcon>(locForm, "prvTrayIcon").BalloonTipText);
+			});
+		}
+
+		[Fact]
+		public void PluginWhoseServiceDoesNotAnswerIsShownAsNotConnected()
+		{
+			RunFormMain(Loopback.DeadPort, (locForm, locDscr) =>
+			{
+				NotifyIcon locTrayIcon = Field<NotifyIcon>(locForm, "prvTrayIcon");
+				PumpUntil(() => locTrayIcon.Icon == Field<Icon>(locForm, "prvErrorIcon"));
+				Assert.False(locDscr.pubConnected);
+				Assert.Null(locDscr.pubControlPlugin);
+				Assert.True(locDscr.prvUnableToConnectToServerLabel.Visible);
+				Assert.Equal("Connection to the WELLAVEX services was lost, trying to reconnect...", locTrayIcon.BalloonTipText);
+			});
+		}
+
+		[Fact]
+		public void ListBarRaisesItemClickedForTheClickedItem()
+		{
+			using (ListBar locListBar = new ListBar())
+			{
+				locListBar.Size = new Size(96, 400);
+				locListBar.LargeImageList = new ImageList();
+				locListBar.LargeImageList.ImageSize = new Size(48, 48);
+				locListBar.Groups.Add("localhost");
+				ListBarItem locFirst = locListBar.SelectedGroup.Items.Add("First", 0);
+				ListBarItem locSecond = locListBar.SelectedGroup.Items.Add("Second", 0);
+				locFirst.Selected = true;
+				ListBarItem locClicked = null;
+				locListBar.ItemClicked += (s, e) => locClicked = e.Item;
+
+				// the group's caption, then one cell (icon and caption) per item: the middle of the second cell
+				int locCell = 48 + locListBar.Font.Height + 12;
+				MouseEventArgs locMouse = new MouseEventArgs(MouseButtons.Left, 1, 48, locListBar.Font.Height + 8 + locCell + locCell / 2, 0);
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(locListBar, new object[] { locMouse });
+				typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(locListBar, new object[] { locMouse });
+
+				Assert.Same(locSecond, locClicked);
+				Assert.True(locSecond.Selected);
+				Assert.False(locFirst.Selected);
+			}
+		}
+	}
+}
