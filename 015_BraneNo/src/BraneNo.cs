@@ -100,8 +100,14 @@ namespace BraneNo
         protected override void OnStop()
         {
             // Asks for 90 seconds more before the stop counts as hung; it must come before the
-            // blocking stop call.
-            RequestAdditionalTime(90000);
+            // blocking stop call. Mono's ServiceBase does not implement it: the server stops anyway.
+            try
+            {
+                RequestAdditionalTime(90000);
+            }
+            catch (NotImplementedException)
+            {
+            }
             prvLoggerServerHandler.pubStopServer();
         }
 
