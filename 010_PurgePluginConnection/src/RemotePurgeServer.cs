@@ -15,8 +15,8 @@ namespace PurgePluginConnection
 	#region Singleton
 
 	/// <summary>
-	/// Static instance that PurgeReflection reads on every call; it must be assigned before any
-	/// PurgeReflection method runs, or those calls throw NullReferenceException.
+	/// Static instance that PurgeReflection reads on every call; the constructor assigns it, and
+	/// until one is made PurgeReflection calls throw NullReferenceException.
 	/// </summary>
 	public static RemotePurgeServer pubRemotePurgeServer;
 
@@ -32,12 +32,26 @@ namespace PurgePluginConnection
     public event PurgePluginTypes.dlgPurgeLinesNumberEvent dlgPurgeLinesNumber;
 
     /// <summary>
-    /// Every pubGet, pubStart and pubStop call goes through this field, and nothing here assigns
-    /// it, so it has to be set before any of them is used.
+    /// Every pubGet, pubStart and pubStop call goes through this field; the constructor assigns it.
     /// </summary>
     private PurgeServer.IPurgeInstance prvIPurgeInstance;
     
     #endregion Events
+
+    /// <summary>
+    /// Sets the singleton, creates the purge server by its ProgId and hooks its events to the handlers below.
+    /// </summary>
+    public RemotePurgeServer()
+    {
+        pubRemotePurgeServer = this;
+        prvIPurgeInstance = (PurgeServer.IPurgeInstance)Microsoft.VisualBasic.Interaction.CreateObject("PurgeServer.CPurgeInstance");
+        PurgeServer.IPurgeEvents_Event locEvents = (PurgeServer.IPurgeEvents_Event)prvIPurgeInstance;
+        locEvents.PurgeLine += new PurgeServer.IPurgeEvents_PurgeLineEventHandler(pubPurgeLineEventHandler);
+        locEvents.PurgeDrive += new PurgeServer.IPurgeEvents_PurgeDriveEventHandler(pubPurgeDriveEventHandler);
+        locEvents.Purge += new PurgeServer.IPurgeEvents_PurgeEventHandler(pubPurgeEventHandler);
+        locEvents.PurgeDrivesNumber += new PurgeServer.IPurgeEvents_PurgeDrivesNumberEventHandler(pubPurgeDrivesNumberEventHandler);
+        locEvents.PurgeLinesNumber += new PurgeServer.IPurgeEvents_PurgeLinesNumberEventHandler(pubPurgeLinesNumberEventHandler);
+    }
 
     #region Interface pubGet
 

@@ -5,6 +5,7 @@ using System.Configuration.Install;
 using System.ServiceProcess;
 using System.Text;
 using System.Windows.Forms;
+using BraneNo;
 
 namespace TorraNix
 {
@@ -51,6 +52,9 @@ namespace TorraNix
 
                     SelfInstaller.UninstallMe();
                 }
+                // mono-service passes its own command line (mono-service.exe, its options, TorraNix.exe): no switch, so run.
+                else
+                    ServiceBase.Run(new ServiceBase[] { new TorraNix() });
             }
             else
             {
