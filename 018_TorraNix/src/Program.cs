@@ -14,11 +14,14 @@ namespace TorraNix
         /// <summary>
         /// The main entry point for the application.
         /// </summary>
-        static void Main()
+        static void Main(string[] parArgs)
         {
             // Unlike Main's args parameter, this array includes the executable path at index 0, so
-            // the switch is at index 1.
-            string[] args = Environment.GetCommandLineArgs();
+            // the switch is at index 1. Built from Main's own arguments, as the process command line
+            // under mono-service also holds mono-service's options.
+            string[] args = new string[parArgs.Length + 1];
+            args[0] = typeof(TorraNix).Assembly.Location;
+            parArgs.CopyTo(args, 1);
             if (args.Length > 1)
             {
                 // The comparison ignores case, and either a dash or a slash prefix is accepted.
@@ -52,9 +55,6 @@ namespace TorraNix
 
                     SelfInstaller.UninstallMe();
                 }
-                // mono-service passes its own command line (mono-service.exe, its options, TorraNix.exe): no switch, so run.
-                else
-                    ServiceBase.Run(new ServiceBase[] { new TorraNix() });
             }
             else
             {
