@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.Remoting;
 
 using Common;
@@ -22,7 +23,7 @@ namespace EventPluginConnection {
     private StatusBarEventArgs prvStatusBarEventArgs = new StatusBarEventArgs();
     private IEventPluginControl prvIEventPluginControl;
     /// <summary>
-    /// Never assigned here, so the status and service state depend on whether it was set elsewhere.
+    /// Held from a successful connect until disconnect, so the status and service state follow it.
     /// </summary>
     private LoggerEventLog prvLoggerEventLog;
     
@@ -32,6 +33,36 @@ namespace EventPluginConnection {
     
     public void pubDetachFromPlugin(){
       prvIEventPluginControl = null;
+    }
+
+    /// <summary>
+    /// The first remote call throws when the service does not answer; the caller then retries.
+    /// </summary>
+    public void pubConnectToLoggerServer(string parURI){
+      LoggerEventLog locLoggerEventLog = (LoggerEventLog) Activator.GetObject(
+        typeof(LoggerEventLog), parURI + "/WellavexEvent/LoggerEventLog");
+      locLoggerEventLog.pubGetEventConnectionStatus();
+      prvLoggerEventLog = locLoggerEventLog;
+      if (prvIEventPluginControl != null)
+        prvIEventPluginControl.pubSetLoggerEventLogInterface(prvLoggerEventLog);
+    }
+
+    public void pubDisconnectFromLoggerServer(){
+      prvLoggerEventLog = null;
+    }
+
+    /// <summary>
+    /// A remote call is the probe: an exception, or a log the server can no longer read, counts as
+    /// lost. Never connected still returns true.
+    /// </summary>
+    public bool pubCheckConnection(){
+      try {
+        if (prvLoggerEventLog != null)
+          return prvLoggerEventLog.pubGetEventConnectionStatus();
+      } catch {
+        return false;
+      }
+      return true;
     }
 
     public string pubGetDefaultPort(){
