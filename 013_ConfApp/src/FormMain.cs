@@ -318,8 +318,10 @@ namespace ConfApp
 					for(int i = 0; i < locMenuItems.Length; i++)
 					{
 						// Every item is inserted at the same index just before Help, so plugin
-						// menus appear before Help, with later items ahead of earlier ones.
-						mmMain.MenuItems.Add(locHelpIndex, locMenuItems[i]);
+						// menus appear before Help, with later items ahead of earlier ones. An item
+						// already there stays: Mono, unlike .NET, would hold it twice.
+						if(!mmMain.MenuItems.Contains(locMenuItems[i]))
+							mmMain.MenuItems.Add(locHelpIndex, locMenuItems[i]);
 					}
 				}
 			}
