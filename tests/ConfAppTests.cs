@@ -159,6 +159,49 @@ namespace WellavexTests
 		}
 
 		[Fact]
+		public void ChoosingAPluginShowsItsPanelAndOnlyItsMenus()
+		{
+			TempFolder.Run(dir =>
+			{
+				ConfigurationTests.StartConfigurationService(dir, PurgeTests.Ini);
+				PurgeTests.StartPurgeServer(dir);
+				File.WriteAllText(Path.Combine(dir, "plugin.cfg"), "ConfigPlugin\nPurgePlugin\n");
+				File.WriteAllText(Path.Combine(dir, "ConfApp.exe.config"), "<configuration/>");
+				ConfAppSettings locSettings = new ConfAppSettings();
+				HostInfo locHost = (HostInfo)locSettings.pubHostsInfo[locSettings.pubFindHost()];
+				foreach (string locName in new[] { "ConfigPlugin", "PurgePlugin" })
+					((PluginInfo)locHost.pubPluginsInfo[locHost.pubFindPlugin(locName)]).pubPort = new Uri(Loopback.Url).Port.ToString();
+				locSettings.pubWriteSettings();
+				using (FormMain locForm = new FormMain())
+				{
+					ListBarGroup locGroup = Field<ListBar>(locForm, "lbPlugin").SelectedGroup;
+					FormMain.PluginDescriptor locConfig = (FormMain.PluginDescriptor)locGroup.Items[0].Tag;
+					FormMain.PluginDescriptor locPurge = (FormMain.PluginDescriptor)locGroup.Items[1].Tag;
+					PumpUntil(() => locConfig.pubControlPlugin != null && locPurge.pubControlPlugin != null);
+					Menu.MenuItemCollection locMainMenu = Field<MainMenu>(locForm, "mmMain").MenuItems;
+					MenuItem locPurgeSettings = locPurge.pubPluginInstanse.GetMenu()[0];
+					MethodInfo locItemClicked = typeof(FormMain).GetMethod("OnItemClicked", BindingFlags.NonPublic | BindingFlags.Instance);
+					for (int locRound = 0; locRound < 2; locRound++)
+					{
+						foreach (int locChosen in new[] { 1, 0 })
+						{
+							locGroup.Items[locChosen].Selected = true;
+							locGroup.Items[1 - locChosen].Selected = false;
+							locItemClicked.Invoke(locForm, new object[] { null, null });
+							Application.DoEvents();
+							Assert.Equal(locChosen == 1, locPurge.pubPanel.Visible);
+							Assert.Equal(locChosen == 0, locConfig.pubPanel.Visible);
+							int locCount = 0;
+							foreach (MenuItem locItem in locMainMenu)
+								if (locItem == locPurgeSettings) locCount++;
+							Assert.Equal(locChosen == 1 ? 1 : 0, locCount);
+						}
+					}
+				}
+			});
+		}
+
+		[Fact]
 		public void PluginWhoseServiceDoesNotAnswerIsShownAsNotConnected()
 		{
 			RunFormMain(Loopback.DeadPort, (locForm, locDscr) =>

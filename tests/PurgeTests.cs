@@ -23,7 +23,7 @@ namespace WellavexTests
 	/// </summary>
 	public class PurgeTests
 	{
-		private const string Ini =
+		internal const string Ini =
 			"[system]\nUseRelativeMinFreeSpace=no\nMinDiskFreeSpace=100\nStoragePath1=Storage1\nStoragePath2=Storage2\n" +
 			"[Line]\nMode=continuous,vox,disable\n" +
 			"[Line01]\nChannel=1\nChannelName=Line 1\nMode=continuous\nMaxMegaBytes=500\nStoragePath=StoragePath1\n" +
@@ -39,7 +39,7 @@ namespace WellavexTests
 		}
 
 		/// <summary>Fills the folder, makes the purge server and publishes PurgeReflection (once per run).</summary>
-		private static RemotePurgeServer StartPurgeServer(string parDir)
+		internal static RemotePurgeServer StartPurgeServer(string parDir)
 		{
 			if (!File.Exists(Path.Combine(parDir, "BelleVelWinService.ini")))
 				File.WriteAllText(Path.Combine(parDir, "BelleVelWinService.ini"), Ini);
