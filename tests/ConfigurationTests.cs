@@ -85,7 +85,8 @@ namespace WellavexTests
 			return locConnection;
 		}
 
-		private static string FileValue(string parDir, string parSection, string parParameter)
+		/// <summary>A value as the INI file in parDir holds it.</summary>
+		internal static string FileValue(string parDir, string parSection, string parParameter)
 		{
 			return new FileIniDataParser().ReadFile(Path.Combine(parDir, "BelleVelWinService.ini"))[parSection][parParameter];
 		}

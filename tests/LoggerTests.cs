@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Runtime.Remoting;
 using System.Threading;
 using System.Windows.Forms;
-using IniParser;
 using LoggerPlugin;
 using LoggerPluginConnection;
 using LoggerPluginTypes;
@@ -84,11 +83,6 @@ namespace WellavexTests
 			((Delegate)Field(parMeter, parEvent)).DynamicInvoke(parArgs);
 		}
 
-		private static string FileValue(string parDir, string parSection, string parKey)
-		{
-			return new FileIniDataParser().ReadFile(Path.Combine(parDir, "BelleVelWinService.ini"))[parSection][parKey];
-		}
-
 		[Fact]
 		public void HandlerServesTheIniLinesOverTcpAndRelaysLevels()
 		{
@@ -166,9 +160,9 @@ namespace WellavexTests
 					Raise(locLines[0][1].meter, "pubTriggerLevelHandler", 1, -12.4f);
 					Raise(locLines[0][0].meter, "pubLineModeHandler", 0, "VOX");
 					Raise(locLines[0][0].meter, "pubLineNameHandler", 0, "Desk");
-					Assert.Equal("-12", FileValue(dir, "Line02", "TriggerLevel"));
-					Assert.Equal("vox", FileValue(dir, "Line01", "Mode"));
-					Assert.Equal("Desk", FileValue(dir, "Line01", "ChannelName"));
+					Assert.Equal("-12", ConfigurationTests.FileValue(dir, "Line02", "TriggerLevel"));
+					Assert.Equal("vox", ConfigurationTests.FileValue(dir, "Line01", "Mode"));
+					Assert.Equal("Desk", ConfigurationTests.FileValue(dir, "Line01", "ChannelName"));
 					// (a snapshot read before the logger saw the change is mended by the next CheckControl, as FormMain's timer does)
 					Assert.True(Pump(() =>
 					{

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Runtime.Remoting;
 using System.Threading;
 using System.Windows.Forms;
-using IniParser;
 using PurgePlugin;
 using PurgePluginConnection;
 using PurgePluginTypes;
@@ -102,11 +101,6 @@ namespace WellavexTests
 				.Invoke(parControl, new object[] { parArgs });
 		}
 
-		private static string FileValue(string parDir, string parSection, string parParameter)
-		{
-			return new FileIniDataParser().ReadFile(Path.Combine(parDir, "BelleVelWinService.ini"))[parSection][parParameter];
-		}
-
 		[Fact]
 		public void PurgeReflectionServesTheFiguresOfTheStorageFolders()
 		{
@@ -179,11 +173,11 @@ namespace WellavexTests
 				{
 					CheckBox locCheckBox = Find<CheckBox>(locForm).Single();
 					Raise(locCheckBox, "OnClick", EventArgs.Empty);
-					Assert.Equal("yes", FileValue(dir, "system", "UseRelativeMinFreeSpace"));
+					Assert.Equal("yes", ConfigurationTests.FileValue(dir, "system", "UseRelativeMinFreeSpace"));
 
 					List<VuMeter> locMeters = Find<VuMeter>(locForm);
 					((ToolStripMenuItem)locMeters[0].ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "VOX")).PerformClick();
-					Assert.Equal("vox", FileValue(dir, "Line01", "Mode"));
+					Assert.Equal("vox", ConfigurationTests.FileValue(dir, "Line01", "Mode"));
 
 					// drag Line03's marker (at 400 Mb) 40 pixels to the right
 					VuMeter locMeter = locMeters[2];
@@ -196,17 +190,17 @@ namespace WellavexTests
 					Raise(locMeter, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, locX + 20, locY, 0));
 					Raise(locMeter, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, locX + 40, locY, 0));
 					Assert.True(locDragged > 400);
-					Assert.Equal(((int)locDragged).ToString(), FileValue(dir, "Line03", "MaxMegaBytes"));
+					Assert.Equal(((int)locDragged).ToString(), ConfigurationTests.FileValue(dir, "Line03", "MaxMegaBytes"));
 
 					// Adjust on Storage1 rescales Line01 and Line02 to 81 % of the space recording may use there
 					PurgeReflection locReflection = (PurgeReflection)Activator.GetObject(typeof(PurgeReflection), Loopback.Url + "/TorraNix/PurgeReflection");
 					int locUsable = locReflection.pubGetPurgeDriveUsedSpace(0) + locReflection.pubGetPurgeDriveFreeSpace(0) - 100;
 					Raise(Find<Button>(locForm).Single(b => b.Name == "AdjustButton0"), "OnClick", EventArgs.Empty);
-					int locLine01 = int.Parse(FileValue(dir, "Line01", "MaxMegaBytes"));
-					int locLine02 = int.Parse(FileValue(dir, "Line02", "MaxMegaBytes"));
+					int locLine01 = int.Parse(ConfigurationTests.FileValue(dir, "Line01", "MaxMegaBytes"));
+					int locLine02 = int.Parse(ConfigurationTests.FileValue(dir, "Line02", "MaxMegaBytes"));
 					Assert.InRange(locLine01 + locLine02, (int)(0.80 * locUsable), (int)(0.82 * locUsable));
 					Assert.InRange(locLine01 * 300.0 / (locLine02 * 500.0), 0.99, 1.01);
-					Assert.Equal(((int)locDragged).ToString(), FileValue(dir, "Line03", "MaxMegaBytes"));
+					Assert.Equal(((int)locDragged).ToString(), ConfigurationTests.FileValue(dir, "Line03", "MaxMegaBytes"));
 				}
 				finally
 				{
