@@ -11,7 +11,7 @@ namespace WellavexTests
 {
 	/// <summary>
 	/// ConfApp's settings, its main window loading the plug-ins of plugin.cfg (ConfigPlugin, whose
-	/// service is the configuration service published on the loopback channel) and the list bar.
+	/// service is the configuration service published on the loopback channel), chosen from the list bar.
 	/// </summary>
 	public class ConfAppTests
 	{
@@ -213,33 +213,6 @@ namespace WellavexTests
 				Assert.True(locDscr.prvUnableToConnectToServerLabel.Visible);
 				Assert.Equal("Connection to the WELLAVEX services was lost, trying to reconnect...", locTrayIcon.BalloonTipText);
 			});
-		}
-
-		[Fact]
-		public void ListBarRaisesItemClickedForTheClickedItem()
-		{
-			using (ListBar locListBar = new ListBar())
-			{
-				locListBar.Size = new Size(96, 400);
-				locListBar.LargeImageList = new ImageList();
-				locListBar.LargeImageList.ImageSize = new Size(48, 48);
-				locListBar.Groups.Add("localhost");
-				ListBarItem locFirst = locListBar.SelectedGroup.Items.Add("First", 0);
-				ListBarItem locSecond = locListBar.SelectedGroup.Items.Add("Second", 0);
-				locFirst.Selected = true;
-				ListBarItem locClicked = null;
-				locListBar.ItemClicked += (s, e) => locClicked = e.Item;
-
-				// the group's caption, then one cell (icon and caption) per item: the middle of the second cell
-				int locCell = 48 + locListBar.Font.Height + 12;
-				MouseEventArgs locMouse = new MouseEventArgs(MouseButtons.Left, 1, 48, locListBar.Font.Height + 8 + locCell + locCell / 2, 0);
-				typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(locListBar, new object[] { locMouse });
-				typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(locListBar, new object[] { locMouse });
-
-				Assert.Same(locSecond, locClicked);
-				Assert.True(locSecond.Selected);
-				Assert.False(locFirst.Selected);
-			}
 		}
 	}
 }

@@ -103,12 +103,15 @@ namespace WellavexTests
 		[Fact]
 		public void ConnectThrowsWhenTheServiceDoesNotAnswer()
 		{
-			EventPluginConnection.EventPluginConnection locConnection = new EventPluginConnection.EventPluginConnection();
-			locConnection.pubAttachToPlugin(new CPlugin());
-			Assert.ThrowsAny<Exception>(() => locConnection.pubConnectToLoggerServer("tcp://localhost:" + Loopback.DeadPort));
-			Assert.Equal((int)EServiceStateType.uiServiceStopped, locConnection.pubGetServiceState());
-			locConnection.pubConnectToLoggerServer(Loopback.Url);
-			Assert.Equal((int)EServiceStateType.uiServiceStarted, locConnection.pubGetServiceState());
+			TempFolder.Run(dir =>
+			{
+				EventPluginConnection.EventPluginConnection locConnection = new EventPluginConnection.EventPluginConnection();
+				locConnection.pubAttachToPlugin(new CPlugin());
+				Assert.ThrowsAny<Exception>(() => locConnection.pubConnectToLoggerServer("tcp://localhost:" + Loopback.DeadPort));
+				Assert.Equal((int)EServiceStateType.uiServiceStopped, locConnection.pubGetServiceState());
+				locConnection.pubConnectToLoggerServer(Loopback.Url);
+				Assert.Equal((int)EServiceStateType.uiServiceStarted, locConnection.pubGetServiceState());
+			});
 		}
 
 		/// <summary>The plug-in as ConfApp joins it: connection attached, connected, control built.</summary>

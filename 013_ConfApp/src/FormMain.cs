@@ -1124,6 +1124,7 @@ namespace ConfApp
 		private void menuItemExit_Click(object sender, System.EventArgs e)
 		{
 			prvExit = true;
+			prvTrayIcon.Visible = false;
 			Application.Exit();
 		}
 
