@@ -106,12 +106,7 @@ namespace ConfApp
 		/// </summary>
 		public int pubFindPlugin()
 		{
-			for(int i = 0; i < pubPluginsInfo.Count; i++)
-			{
-				if(((PluginInfo)pubPluginsInfo[i]).pubName == pubPluginName)
-					return i;
-			}
-			return -1;
+			return prvIndexOfPlugin(pubPluginName);
 		}
 
 		/// <summary>
@@ -119,12 +114,18 @@ namespace ConfApp
 		/// </summary>
 		public int pubFindPlugin(string parName)
 		{
+			int locIndex = prvIndexOfPlugin(parName);
+			return locIndex >= 0 ? locIndex : pubPluginsInfo.Add(new PluginInfo(parName));
+		}
+
+		private int prvIndexOfPlugin(string parName)
+		{
 			for(int i = 0; i < pubPluginsInfo.Count; i++)
 			{
 				if(((PluginInfo)pubPluginsInfo[i]).pubName == parName)
 					return i;
 			}
-			return pubPluginsInfo.Add(new PluginInfo(parName));
+			return -1;
 		}
 
 		public bool pubIsChanged()
