@@ -202,6 +202,24 @@ namespace WellavexTests
 		}
 
 		[Fact]
+		public void WindowWithNoPluginChosenIsResizedAndMoved()
+		{
+			TempFolder.Run(dir =>
+			{
+				File.WriteAllText(Path.Combine(dir, "plugin.cfg"), "# no plug-ins\n");
+				File.WriteAllText(Path.Combine(dir, "ConfApp.exe.config"), "<configuration/>");
+				using (FormMain locForm = new FormMain())
+				{
+					Assert.Null(Record.Exception(() =>
+					{
+						locForm.ClientSize = new Size(500, 300);
+						locForm.Location = new Point(40, 40);
+					}));
+				}
+			});
+		}
+
+		[Fact]
 		public void PluginWhoseServiceDoesNotAnswerIsShownAsNotConnected()
 		{
 			RunFormMain(Loopback.DeadPort, (locForm, locDscr) =>

@@ -72,6 +72,8 @@ namespace WellavexTests
 			Write("TorraNix", "m1", "m2", "m3");
 			Assert.Equal("m2 m3", Messages(prvLog.pubGetEventLogArrayStartingFrom(1)));
 			Assert.Empty(prvLog.pubGetEventLogArrayStartingFrom(3));
+			// nothing newer keeps the current index where it is
+			Assert.Equal(3, prvLog.pubGetCurrentIndex());
 			// An index no longer in the log gives the whole log.
 			Assert.Equal("m1 m2 m3", Messages(prvLog.pubGetEventLogArrayStartingFrom(99)));
 		}
@@ -89,15 +91,30 @@ namespace WellavexTests
 			Assert.Equal("early", Messages(prvLog.pubGetEventLogFilteredByTimeArray(locStart, locMiddle)));
 		}
 
+		/// <summary>Keeps the messages of the entries it is sent.</summary>
+		public class MessageSink : MarshalByRefObject
+		{
+			public string pubMessages = "";
+			public void pubMessageEvent(EventLogEntryInfo parEvent)
+			{
+				pubMessages += parEvent.pubMessage;
+			}
+		}
+
 		[Fact]
-		public void CurrentIndexFollowsANewEntryWhileMonitoring()
+		public void CurrentIndexFollowsANewEntryWhileMonitoringAndTheEntryIsSent()
 		{
 			Write("BraneNo", "m1");
+			MessageSink locSink = new MessageSink();
+			LoggerEventLog locLog = (LoggerEventLog)prvLog;
+			locLog.pubMessageEventDelegate += new MessageEventDelegate(locSink.pubMessageEvent);
 			prvLog.pubStartMonitoring();
 			Write("BraneNo", "m2");
-			for (int i = 0; i < 50 && prvLog.pubGetCurrentIndex() != 2; i++) Thread.Sleep(100);
+			for (int i = 0; i < 50 && (prvLog.pubGetCurrentIndex() != 2 || !locSink.pubMessages.EndsWith("m2")); i++) Thread.Sleep(100);
 			Assert.Equal(2, prvLog.pubGetCurrentIndex());
+			Assert.EndsWith("m2", locSink.pubMessages);
 			prvLog.pubStopMonitoring();
+			locLog.pubMessageEventDelegate -= new MessageEventDelegate(locSink.pubMessageEvent);
 		}
 
 		[Fact]
@@ -149,6 +166,25 @@ namespace WellavexTests
 						Thread.Sleep(50);
 					}
 					Assert.Equal("m5 m6 m7", Messages(Rows(locControl)));
+				}
+			});
+		}
+
+		[Fact]
+		public void PolledEntriesAreAddedWhileTheTableIsBelowTheMaximum()
+		{
+			TempFolder.Run(dir =>
+			{
+				Write("BraneNo", "m1", "m2");
+				using (CEventControl locControl = OpenControl(200, false))
+				{
+					Write("TorraNix", "m3");
+					for (int i = 0; i < 100 && !Messages(Rows(locControl)).EndsWith("m3"); i++)
+					{
+						Application.DoEvents();
+						Thread.Sleep(50);
+					}
+					Assert.Equal("m1 m2 m3", Messages(Rows(locControl)));
 				}
 			});
 		}

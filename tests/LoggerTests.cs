@@ -107,8 +107,11 @@ namespace WellavexTests
 
 					// the first line is continuous: it records; its level is inside the INI's scale
 					Assert.True(Pump(() => locSink.pubLast != null));
-					Assert.Equal(1, locSink.pubLast.pubEnableRecord);
-					Assert.InRange(locSink.pubLast.pubDBmLevel, -60.0, 0.0);
+					LevelEventArgs locLast = locSink.pubLast;
+					Assert.Equal(1, locLast.pubEnableRecord);
+					Assert.InRange(locLast.pubDBmLevel, -60.0, 0.0);
+					// the record level is the logger's own, here the dBm level rounded
+					Assert.Equal((int)Math.Round(locLast.pubDBmLevel), locLast.pubLevel);
 				}
 				finally
 				{
@@ -256,7 +259,15 @@ namespace WellavexTests
 			using (CControl locControl = new CControl())
 			{
 				Assert.Null(Record.Exception(() => locControl.SetLineName(0, 0, "none yet")));
+				// the views switch before there are any meters
+				Assert.Null(Record.Exception(() =>
+				{
+					locControl.SetViewMode(CControl.ViewMode.Lines);
+					locControl.SetLinesViewMode(CControl.LinesViewMode.SinglePage);
+				}));
 				locControl.SetChannels(new[] { 1 });
+				// a meter's changes raise nothing while no one has subscribed
+				Assert.Null(Record.Exception(() => Raise(Lines(locControl)[0][0].meter, "pubLineNameHandler", 0, "Desk")));
 				Assert.Null(Record.Exception(() =>
 				{
 					locControl.SetLineLevel(1, 0, -10);

@@ -179,28 +179,32 @@ namespace WellavexTests
 					((ToolStripMenuItem)locMeters[0].ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "VOX")).PerformClick();
 					Assert.Equal("vox", ConfigurationTests.FileValue(dir, "Line01", "Mode"));
 
-					// drag Line03's marker (at 400 Mb) 40 pixels to the right
-					VuMeter locMeter = locMeters[2];
+					// drag Line01's marker (at 500 Mb) 40 pixels to the right
+					VuMeter locMeter = locMeters[0];
 					object locBar = typeof(VuMeter).GetMethod("prvBarRectangle", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(locMeter, null);
-					int locX = (int)(float)typeof(VuMeter).GetMethod("prvXOf", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(locMeter, new object[] { 400f, locBar });
+					int locX = (int)(float)typeof(VuMeter).GetMethod("prvXOf", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(locMeter, new object[] { 500f, locBar });
 					int locY = ((System.Drawing.Rectangle)locBar).Bottom;
 					float locDragged = 0;
 					locMeter.pubTriggerLevelHandler += (n, level) => locDragged = level;
 					Raise(locMeter, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, locX, locY, 0));
 					Raise(locMeter, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, locX + 20, locY, 0));
 					Raise(locMeter, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, locX + 40, locY, 0));
-					Assert.True(locDragged > 400);
-					Assert.Equal(((int)locDragged).ToString(), ConfigurationTests.FileValue(dir, "Line03", "MaxMegaBytes"));
+					Assert.True(locDragged > 500);
+					Assert.Equal(((int)locDragged).ToString(), ConfigurationTests.FileValue(dir, "Line01", "MaxMegaBytes"));
 
-					// Adjust on Storage1 rescales Line01 and Line02 to 81 % of the space recording may use there
+					// Adjust on Storage1 rescales Line01, as dragged, and Line02 to 81 % of the space recording
+					// may use there; pressed again, it finds them there
 					PurgeReflection locReflection = (PurgeReflection)Activator.GetObject(typeof(PurgeReflection), Loopback.Url + "/TorraNix/PurgeReflection");
 					int locUsable = locReflection.pubGetPurgeDriveUsedSpace(0) + locReflection.pubGetPurgeDriveFreeSpace(0) - 100;
-					Raise(Find<Button>(locForm).Single(b => b.Name == "AdjustButton0"), "OnClick", EventArgs.Empty);
-					int locLine01 = int.Parse(ConfigurationTests.FileValue(dir, "Line01", "MaxMegaBytes"));
-					int locLine02 = int.Parse(ConfigurationTests.FileValue(dir, "Line02", "MaxMegaBytes"));
-					Assert.InRange(locLine01 + locLine02, (int)(0.80 * locUsable), (int)(0.82 * locUsable));
-					Assert.InRange(locLine01 * 300.0 / (locLine02 * 500.0), 0.99, 1.01);
-					Assert.Equal(((int)locDragged).ToString(), ConfigurationTests.FileValue(dir, "Line03", "MaxMegaBytes"));
+					for (int locPress = 0; locPress < 2; locPress++)
+					{
+						Raise(Find<Button>(locForm).Single(b => b.Name == "AdjustButton0"), "OnClick", EventArgs.Empty);
+						int locLine01 = int.Parse(ConfigurationTests.FileValue(dir, "Line01", "MaxMegaBytes"));
+						int locLine02 = int.Parse(ConfigurationTests.FileValue(dir, "Line02", "MaxMegaBytes"));
+						Assert.InRange(locLine01 + locLine02, (int)(0.80 * locUsable), (int)(0.82 * locUsable));
+						Assert.InRange(locLine01 * 300.0 / (locLine02 * (int)locDragged), 0.99, 1.01);
+					}
+					Assert.Equal("400", ConfigurationTests.FileValue(dir, "Line03", "MaxMegaBytes"));
 				}
 				finally
 				{
@@ -230,6 +234,50 @@ namespace WellavexTests
 					Assert.StartsWith("Warning: there is not enough space on disk", locWarning.Text);
 					locPlugin.pubPurgeDriveEvent(new PurgeDriveEventArgs { pubDrive = "/", pubChannelNumber = 0, pubUsedDiskSpace = -1, pubFreeDiskSpace = 50 });
 					Assert.False(locWarning.Visible);
+
+					// the purge server's events come on a remoting thread; the legend follows on the window's
+					bool locCheck = Control.CheckForIllegalCrossThreadCalls;
+					Control.CheckForIllegalCrossThreadCalls = true;
+					try
+					{
+						Exception locError = null;
+						Thread locThread = new Thread(() =>
+						{
+							try { locPlugin.pubPurgeDriveEvent(new PurgeDriveEventArgs { pubDrive = "/", pubChannelNumber = 0, pubUsedDiskSpace = 7, pubFreeDiskSpace = 500 }); }
+							catch (Exception e) { locError = e; }
+						});
+						locThread.Start();
+						while (locThread.IsAlive)
+							Application.DoEvents();
+						Assert.Null(locError);
+						Assert.Contains(Find<Label>(locForm), l => l.Text == "Actual recording usage (7Mb)");
+					}
+					finally
+					{
+						Control.CheckForIllegalCrossThreadCalls = locCheck;
+					}
+				}
+				finally
+				{
+					locForm.Dispose();
+				}
+			});
+		}
+
+		[Fact]
+		public void AdjustOnADriveWithNothingAllocatedLeavesItsLimits()
+		{
+			TempFolder.Run(dir =>
+			{
+				ConfigurationTests.StartConfigurationService(dir, Ini.Replace("MaxMegaBytes=500", "MaxMegaBytes=0").Replace("MaxMegaBytes=300", "MaxMegaBytes=0"));
+				StartPurgeServer(dir);
+				Form locForm;
+				ConnectPlugin(out locForm, new ConfigPluginConnection.ConfigPluginConnection());
+				try
+				{
+					Raise(Find<Button>(locForm).Single(b => b.Name == "AdjustButton0"), "OnClick", EventArgs.Empty);
+					Assert.Equal("0", ConfigurationTests.FileValue(dir, "Line01", "MaxMegaBytes"));
+					Assert.Equal("0", ConfigurationTests.FileValue(dir, "Line02", "MaxMegaBytes"));
 				}
 				finally
 				{

@@ -104,13 +104,17 @@ namespace LoggerPlugin
         }
 
         /// <summary>
-        /// Detaches the meters from both views before replacing the array, so the old meters no
-        /// longer sit in any container. Every line starts out visible.
+        /// Detaches the meters from both views and disposes them before replacing the array, so the
+        /// old meters no longer sit in any container. Every line starts out visible.
         /// </summary>
         private void ResetVuMeters(int[] linescount)
         {
             singlepageview.DetachMeters();
             multipageview.DetachMeters();
+            if (lines != null)
+                foreach (LineViewData[] channel in lines)
+                    foreach (LineViewData line in channel)
+                        line.meter.Dispose();
             lines = new LineViewData[linescount.Length][]; 
             int global_line = 0;
             for (int ch = 0; ch < linescount.Length; ch++)
@@ -126,17 +130,16 @@ namespace LoggerPlugin
                     int c_line = line;
                     m.pubTriggerLevelHandler+=(nr, level)=>
                     {
-                        // This throws if nothing has subscribed to the event, and the same holds
-                        // for the two handlers below.
-                        LineTriggerLevelChanged(this, c_ch, c_line, nr, level);
+                        // Nothing is raised while no one has subscribed, here and below.
+                        LineTriggerLevelChanged?.Invoke(this, c_ch, c_line, nr, level);
                     };
                     m.pubLineModeHandler += (n, mode) =>
                     {
-                        LineRecordingModeChanged(this, c_ch, c_line, n, mode);
+                        LineRecordingModeChanged?.Invoke(this, c_ch, c_line, n, mode);
                     }; 
                     m.pubLineNameHandler += (n, name) =>
                     {
-                        LineNameChanged(this, c_ch, c_line, n, name);
+                        LineNameChanged?.Invoke(this, c_ch, c_line, n, name);
                     };
                     lines[ch][line] = new LineViewData(m, true, global_line);
                     global_line++;
@@ -339,8 +342,11 @@ namespace LoggerPlugin
         
         public override void AttachMeters(LineViewData[][] lines)
         {
-            // Clears first, so repeated calls never add a meter twice.
+            // Clears first, so repeated calls never add a meter twice. Before SetChannels there
+            // are no meters to attach.
             DetachMeters();
+            if (lines == null)
+                return;
             for (int ch = 0; ch < lines.Length; ch++)
                 for (int line = 0; line < lines[ch].Length; line++)
                     if (lines[ch][line].avail)
@@ -377,6 +383,9 @@ namespace LoggerPlugin
         {
             for (int i = 0; i < tabctl.TabPages.Count; i++)
                 tabctl.TabPages[i].Controls.Clear();
+            // Disposing a page also takes it out of the tab control.
+            while (tabctl.TabPages.Count > 0)
+                tabctl.TabPages[0].Dispose();
             tabctl.TabPages.Clear();
         }
 
@@ -384,6 +393,8 @@ namespace LoggerPlugin
         public override void AttachMeters(LineViewData[][] lines)
         {
             DetachMeters();
+            if (lines == null)
+                return;
             // A tab is kept only when its channel has at least one visible line, so tab order may
             // skip channels. The tab text still uses the real channel index.
             tabctl.TabPages.Clear();

@@ -5,8 +5,9 @@ using EventServer;
 
 namespace EventPluginConnection {
   /// <summary>
-  /// Records the index of the newest log entry seen and clears the connection flag when an entry
-  /// can no longer be read. The last constructed instance is the one the remote object uses.
+  /// Records the index of the newest log entry seen, passes the entry to the subscribers, and
+  /// clears the connection flag when an entry can no longer be read or passed on. The last
+  /// constructed instance is the one the remote object uses.
   /// </summary>
   public class EventServerHandler {
     public static EventServerHandler pubEventServerHandler;
@@ -27,6 +28,7 @@ namespace EventPluginConnection {
         try {
           EventLogEntryInfo locEventInfo = new EventLogEntryInfo(e.Entry);
           pubPrevIndex = locEventInfo.pubIndex;
+          pubMessageEventDelegate(locEventInfo);
         } catch {
           pubConnectionStauts = false;
         }

@@ -11,7 +11,8 @@ namespace EventPluginConnection {
     public event MessageEventDelegate pubMessageEventDelegate;
 
     private void pubMessageEvent(EventLogEntryInfo parEvent){
-      pubMessageEventDelegate(parEvent);
+      if (pubMessageEventDelegate != null)
+        pubMessageEventDelegate(parEvent);
     }
     
     public bool pubGetEventConnectionStatus() {
@@ -42,7 +43,7 @@ namespace EventPluginConnection {
       EventLogEntryCollection locEventLogCollection = WELLAVEXLog.pubWELLAVEXLog.pubEventLog.Entries;
       ArrayList locArrayList = null;
       int locEventCount = locEventLogCollection.Count;
-      int locMaxIndex = 0;
+      int locMaxIndex = parIndex;
       if (locEventCount != 0) {
         locArrayList = new ArrayList();
         int locCount = locEventCount - 1;
@@ -71,8 +72,8 @@ namespace EventPluginConnection {
           locCount++;
         }
       }
-      // Stays 0 when the log is empty or nothing newer was found, and then the method returns null
-      // or an empty list.
+      // Stays the given index when the log is empty or nothing newer was found, and then the method
+      // returns null or an empty list.
       EventServerHandler.pubEventServerHandler.pubPrevIndex = locMaxIndex;
       return locArrayList;
     }

@@ -133,7 +133,9 @@ namespace EventPlugin
 						int lEventArrayCount = lEventArrayList.Count;
 						for (int i=0; i < lEventArrayCount; i++)
 						{
-							prvEventLogDataTable.Rows.RemoveAt(0);
+							// The oldest row goes only when the table is already full.
+							if(prvEventLogDataTable.Rows.Count >= prvEventControlSettings.pubMaxEventsNumber)
+								prvEventLogDataTable.Rows.RemoveAt(0);
 							prvAddEventToTable((EventLogEntryInfo)(lEventArrayList[i]));
 						}
 							

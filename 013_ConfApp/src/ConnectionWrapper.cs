@@ -151,6 +151,7 @@ namespace ConfApp
 		public void Disconnect()
 		{
 			connection.pubDisconnectFromLoggerServer();
+			this.IsConnected = false;
 		}
 
 

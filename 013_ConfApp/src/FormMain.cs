@@ -377,11 +377,11 @@ namespace ConfApp
 					{
 					if(locPluginDscr.pubPanel.Visible)
 					{
-					prvPluginVisibleChanged(locPluginDscr, false);
+					prvPluginVisibleChanged(locPluginDscr, true);
 					}
 					else
 					{
-						prvPluginVisibleChanged(locPluginDscr, true);
+						prvPluginVisibleChanged(locPluginDscr, false);
 					}
 					}
 					catch{
@@ -394,9 +394,15 @@ namespace ConfApp
 					prvConnectionsMutex.WaitOne();
 					// Already-connected plugins are only probed. A false result here sends them
 					// back through the reconnect branch on the next pass.
-					bool locSettingsConnectionStatus = locPluginDscr.pubConnection.pubCheckConnection();
-					locPluginDscr.pubConnected = locSettingsConnectionStatus;
-					prvConnectionsMutex.ReleaseMutex();
+					try
+					{
+						bool locSettingsConnectionStatus = locPluginDscr.pubConnection.pubCheckConnection();
+						locPluginDscr.pubConnected = locSettingsConnectionStatus;
+					}
+					finally
+					{
+						prvConnectionsMutex.ReleaseMutex();
+					}
 				}
 				// pubFirstConnectionAttempt is cleared after the first pass whether or not the
 				// connection worked. From then on, prvCheckPlugins reports a disconnected plugin
@@ -561,6 +567,8 @@ namespace ConfApp
 		private void prvLoadPlugins()
 		{
 			lbPlugin.Groups.Add(prvConfAppSettings.pubHostName);
+			// Reloading after a settings change subscribes again, so the old subscription goes first.
+			lbPlugin.ItemClicked -= new ItemClickedEventHandler(OnItemClicked);
 			lbPlugin.ItemClicked += new ItemClickedEventHandler(OnItemClicked);
 			StreamReader locPluginNames = new StreamReader("plugin.cfg");
 			
@@ -613,6 +621,7 @@ namespace ConfApp
 				// pubPluginCount is the line position in plugin.cfg.
 				locPluginDscrNum++;
 			}
+			locPluginNames.Close();
 
 			// Each connection is attached to every other loaded plugin that asks for it by
 			// "<name>Connection", and also to its own plugin while it is not yet connected.
@@ -1016,6 +1025,8 @@ namespace ConfApp
 			int locHostNum = prvConfAppSettings.pubFindHost();
 			HostInfo locHost = (HostInfo)prvConfAppSettings.pubHostsInfo[locHostNum];
 			int locPluginNum = locHost.pubFindPlugin();
+			if(locPluginNum == -1)
+				return;
 			PluginInfo locPluginInfo = (PluginInfo)locHost.pubPluginsInfo[locPluginNum];
 
 			// Size is saved only in the Normal state, after the initial layout, while visible and
@@ -1038,6 +1049,8 @@ namespace ConfApp
 			int locHostNum = prvConfAppSettings.pubFindHost();
 			HostInfo locHost = (HostInfo)prvConfAppSettings.pubHostsInfo[locHostNum];
 			int locPluginNum = locHost.pubFindPlugin();
+			if(locPluginNum == -1)
+				return;
 			PluginInfo locPluginInfo = (PluginInfo)locHost.pubPluginsInfo[locPluginNum];
 			if(locPluginNum != -1 && this.WindowState == FormWindowState.Normal 
 				&& !prvDisableResize && this.Visible && Location.X > 0 && Location.Y > 0)

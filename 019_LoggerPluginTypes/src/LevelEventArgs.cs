@@ -54,6 +54,7 @@ namespace LoggerPluginTypes
 
             // The interface reference is used without a null check, so passing null throws
             // NullReferenceException here.
+            pubLevel = parIReflectionControl.pubGetLevel(pubChannelNumber, pubLineNumber);
             pubDBmLevel = parIReflectionControl.pubGetdBmLevel(pubChannelNumber, pubLineNumber);
             pubEnableRecord = parIReflectionControl.pubGetEnableRecord(pubChannelNumber, pubLineNumber);
 		}

@@ -161,7 +161,7 @@ namespace PurgePlugin
                 Trace.WriteLine("prvIsDrivesLevelsValid::InvokeRequired=" + panel1.InvokeRequired.ToString());
                 prvInitializeDrivesLevels();
                 prvComputeDrivesLevelsSizes(panel1.Width, panel1.Height);
-                if (prvMenuItemLinesInfo.Checked)
+                if (prvMenuItemLoggerStatus.Checked)
                 {
                     Trace.WriteLine("prvIsDrivesLevelsValid::prvShowDrivesLevels();");
                     prvShowDrivesLevels();
@@ -195,7 +195,7 @@ namespace PurgePlugin
                 Trace.WriteLine("prvIsLinesLevelsValid::InvokeRequired=" + panel1.InvokeRequired.ToString());
                 prvInitializeLinesLevels();
                 prvComputeLinesLevelsSizes(panel1.Width, panel1.Height);
-                if (prvMenuItemLoggerStatus.Checked)
+                if (prvMenuItemLinesInfo.Checked)
                 {
                     Trace.WriteLine("prvIsLinesLevelsValid::prvShowVuMeters()");
                     prvShowLinesLevels();
@@ -408,8 +408,14 @@ namespace PurgePlugin
         private void prvDrawTriggerEvent(int parLineNumber, float parLevel)
         {
             // The dragged trigger level is truncated to whole Mb and stored as the line's
-            // MaxMegaBytes.
-            prvSetParameterValue(parLineNumber, "MaxMegaBytes", ((int)parLevel).ToString());
+            // MaxMegaBytes; once written, it is also the cached limit that Adjust scales.
+            if (prvSetParameterValue(parLineNumber, "MaxMegaBytes", ((int)parLevel).ToString()))
+            {
+                for (int locDrivesCounter = 0; locDrivesCounter < prvDrivesNumber; locDrivesCounter++)
+                    if (prvPurgeStoragePathSettingName[locDrivesCounter] == prvLineStoragePathSettingName[parLineNumber])
+                        prvPurgeDriveAllocSpace[locDrivesCounter] += (int)parLevel - prvLineAllocSpace[parLineNumber];
+                prvLineAllocSpace[parLineNumber] = (int)parLevel;
+            }
         }
 
         private void prvLineModeEvent(int parLineNumber, String parLineMode)
@@ -1078,11 +1084,11 @@ namespace PurgePlugin
                             "Warning",
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Warning);
-                    } else
+                    } else if (locAllocIndex > 0)
                     {
                         // Each line limit on this drive is multiplied by 0.81 divided by the
                         // ratio. A ratio of 2.0 gives a factor of 0.405, so a 1000 Mb limit
-                        // becomes 405 Mb.
+                        // becomes 405 Mb. With nothing allocated there is nothing to scale.
                         prvSetPurgeDriveAllocSpace(locDrivesCounter, (float)(0.81 / locAllocIndex));
                     }
                     break; //only if found
@@ -1130,6 +1136,12 @@ namespace PurgePlugin
 
         public void pubPurgeDriveEvent(PurgeDriveEventArgs locEvent)
         {
+            // The labels and the chart are updated on the UI thread.
+            if (panel1.InvokeRequired)
+            {
+                Invoke(new dlgPurgeDriveEvent(pubPurgeDriveEvent), locEvent);
+                return;
+            }
             Trace.WriteLine("CPurgeControl.pubPurgeDriveEvent: " +
                             locEvent.pubDrive.ToString() + " chn: " +
                             locEvent.pubChannelNumber.ToString() + " free: " +
@@ -1169,6 +1181,8 @@ namespace PurgePlugin
                 object[] locParams = { locEvent.pubPurgeDrivesNumber };
                 Invoke(locprvReinitializeDrivesDelegate, locParams);
             }
+            else
+                prvReinitializeDrives(locEvent.pubPurgeDrivesNumber);
         }
 
         public void pubPurgeLinesNumberEvent(PurgeLinesNumberEventArgs locEvent)
@@ -1198,6 +1212,9 @@ namespace PurgePlugin
             if (prvILoggerConfig == null)
                 return;
             ArrayList locChangedParametersValues = new ArrayList();
+            // The drive's cached allocation becomes the sum of the new limits, so the next Adjust
+            // starts from them.
+            prvPurgeDriveAllocSpace[parDriveNumber] = 0;
             for (int locLines = 0; locLines < prvWholeLinesNumber; locLines++)
             {
                 // A line belongs to this drive when its storage path setting name equals the
@@ -1214,6 +1231,7 @@ namespace PurgePlugin
                     if (prvLineAllocSpace[locLines] <= 0)
                         prvLineAllocSpace[locLines] = 1;
                     locParameterValue1.pubParameterValue = ((int)(prvLineAllocSpace[locLines])).ToString();
+                    prvPurgeDriveAllocSpace[parDriveNumber] += prvLineAllocSpace[locLines];
                     locChangedParametersValues.Add(locParameterValue1);
                 }
             }

@@ -28,12 +28,15 @@ namespace PurgePlugin
         }
 
         /// <summary>
-        /// Throws away and rebuilds every drive panel, so any state kept only in the old DriveView
-        /// objects is lost.
+        /// Throws away (disposes) and rebuilds every drive panel, so any state kept only in the old
+        /// DriveView objects is lost.
         /// </summary>
         void RebuildView()
         {
             Controls.Clear();
+            if (driveviews != null)
+                foreach (DriveView old in driveviews)
+                    old.Dispose();
             int numdrivers = purgeInfo.pubGetPurgeDrivesNumber();
             Trace.WriteLine("(PurgePlugin) Number of drives: " + numdrivers.ToString());
             driveviews = new DriveView[numdrivers];
@@ -140,7 +143,10 @@ namespace PurgePlugin
             // Room the recordings may take: what they use now plus free space, less the minimum
             // free space to keep.
             int drive_max_allocatable = (drive_rec_usage + drive_free - drive_min_free);
-            // With drive_alloc at 0 this float division gives infinity or NaN instead of throwing.
+            // With nothing allocated there is nothing to scale, and the division below would give
+            // infinity or NaN.
+            if (drive_alloc <= 0)
+                return;
             float multiplier = ((float)drive_max_allocatable/(float)drive_alloc);
 
             ArrayList retu = new ArrayList();

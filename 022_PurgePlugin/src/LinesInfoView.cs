@@ -45,6 +45,9 @@ namespace PurgePlugin
         void RecreateView()
         {
             Controls.Clear();
+            if (levels != null)
+                foreach (VuMeter old in levels)
+                    old.Dispose();
             int numlines = purgeInfo.pubGetPurgeLinesNumber();
             levels = new VuMeter[numlines];
             int alloc = GetMaxAllocSpace();
