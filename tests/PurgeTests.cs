@@ -148,8 +148,12 @@ namespace WellavexTests
 					// the purge server's timer reports the line that has grown since
 					WriteMegaBytes(Path.Combine(dir, "Storage1", "Line02", "c.wav"), 1);
 					locServer.pubStart();
+					// (the window's thread takes the drive events, as the program's message loop does)
 					for (int locWait = 0; locWait < 100 && MeterLevel(locMeters[1]) != 1; locWait++)
+					{
+						Application.DoEvents();
 						Thread.Sleep(100);
+					}
 					locServer.pubStop();
 					Assert.Equal(1, MeterLevel(locMeters[1]));
 				}
@@ -287,7 +291,7 @@ namespace WellavexTests
 		}
 
 		[Fact]
-		public void PurgeEventWithoutSubscriberOrWithAThrowingOneStaysAtThePurgeServer()
+		public void PurgeEventWithoutSubscriberOrWithAThrowingOneStaysAtThePurgeServerAndTheOthersGetIt()
 		{
 			TempFolder.Run(dir =>
 			{
@@ -299,11 +303,16 @@ namespace WellavexTests
 				locReflection.pubStartMonitoring();
 				locServer.pubPurgeDriveEventHandler("/", 0, 3, 500);
 
-				int locLater = 0;
-				locServer.dlgPurge += e => { throw new RemotingException("client gone"); };
+				// a subscriber that is gone is dropped, and the others still get the event,
+				// at the purge server and at the PurgeReflection its clients subscribe to
+				int locGone = 0, locLater = 0, locClientGone = 0, locClientLater = 0;
+				locServer.dlgPurge += e => { locGone++; throw new RemotingException("client gone"); };
 				locServer.dlgPurge += e => locLater++;
+				locReflection.dlgPurge += e => { locClientGone++; throw new RemotingException("client gone"); };
+				locReflection.dlgPurge += e => locClientLater++;
 				locServer.pubPurgeEventHandler(1);
-				Assert.Equal(0, locLater);
+				locServer.pubPurgeEventHandler(0);
+				Assert.Equal(new[] { 1, 2, 1, 2 }, new[] { locGone, locLater, locClientGone, locClientLater });
 				locReflection.pubStopMonitoring();
 			});
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace CSharpUtils {
@@ -114,10 +115,13 @@ namespace CSharpUtils {
 			if (queueProcessor != null) {
 				queueProcessor.Abort();
 				queueProcessor = null;
+				// The aborted call never completes, and must not count as overrun later.
+				queue.MarkAsCompleted(null);
 			}
 		}
 
-		// schedule events
+		// schedule events; one caller at a time, so an expiry resets the queue and worker only once
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void schedule(Delegate[] container, CallerDelegate wrapper, RemoverDelegate remover) {
 			// Expiry is checked only when new work arrives; an overrun callback with no later
 			// schedule call keeps its worker.

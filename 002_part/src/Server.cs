@@ -30,6 +30,7 @@ class Server
             {
                 Console.WriteLine("Stopping service, please start it again if need...");
                 oServiceController.Stop();
+                oServiceController.WaitForStatus(ServiceControllerStatus.Stopped);
                 Console.WriteLine("Service was stopped");
             }
         }

@@ -61,6 +61,8 @@ namespace ConfigPluginConnection
 
 			if (!prvRemoteLoggerConfig.WasStarted ())
 			{
+				// Not connected: the service state reads stopped.
+				prvRemoteLoggerConfig = null;
 				throw new Exception ("BelleVel wasn't started");
 			}
 

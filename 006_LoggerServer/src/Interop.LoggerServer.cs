@@ -473,7 +473,19 @@ namespace LoggerServer
             m_wkConnectionPointContainer = new WeakReference((IConnectionPointContainer)A_1, false);
         }
 
-        public void Dispose() { }
+        /// <summary>
+        /// Unadvises every sink that is still advised; the last one releases the connection point.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (this)
+            {
+                while (m_aEventSinkHelpers != null && m_aEventSinkHelpers.Count > 0)
+                {
+                    UnadviseSinkAt(0, m_aEventSinkHelpers.Count);
+                }
+            }
+        }
     }
     /// <summary>
     /// COM class for the logger server. The runtime interop layer supplies every extern member, and

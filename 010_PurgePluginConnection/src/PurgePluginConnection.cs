@@ -85,7 +85,8 @@ namespace PurgePluginConnection
         /// </summary>
         public void pubDisconnectFromLoggerServer()
         {
-            if (prvIPurgeEvent != null)
+            // Without a connect there is no proxy to stop.
+            if (prvIPurgeEvent != null && prvPurgeReflection != null)
             {
                 prvPurgeReflection.pubStopMonitoring();
                 

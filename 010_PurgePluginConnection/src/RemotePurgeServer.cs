@@ -141,8 +141,9 @@ namespace PurgePluginConnection
 	#region Interface pubPublish
 
     /// <summary>
-    /// Callback from the purge side. Args are built only when a subscriber exists, and any
-    /// exception from a handler is swallowed, so a failed subscriber never reaches the caller.
+    /// Callback from the purge side. Args are built only when a subscriber exists. Each subscriber
+    /// is called in turn, and one that throws is unsubscribed, so the others still get the event
+    /// and a failed subscriber never reaches the caller.
     /// </summary>
     public void pubPurgeLineEventHandler(int parChannelNumber, int parLineNumber, int parUsedDiskSpace)
     {
@@ -155,14 +156,15 @@ namespace PurgePluginConnection
             locEvent.pubLineNumber = parLineNumber;
             locEvent.pubUsedDiskSpace = parUsedDiskSpace;
 
-            // A handler that throws also stops any later handlers in the same invocation list from
-            // running for this event.
-            try
+            foreach (PurgePluginTypes.dlgPurgeLineEvent locHandler in dlgPurgeLine.GetInvocationList())
             {
-                dlgPurgeLine(locEvent);
+                try
+                {
+                    locHandler(locEvent);
+                }
+                catch (Exception)
+                { dlgPurgeLine -= locHandler; }
             }
-            catch (Exception)
-            { }
         }
     }
     public void pubPurgeDriveEventHandler(string parDrive, int parChannelNumber, int parUsedDiskSpace, int parFreeDiskSpace)
@@ -177,12 +179,15 @@ namespace PurgePluginConnection
             locEvent.pubChannelNumber = parChannelNumber;
             locEvent.pubUsedDiskSpace = parUsedDiskSpace;
 
-            try
+            foreach (PurgePluginTypes.dlgPurgeDriveEvent locHandler in dlgPurgeDrive.GetInvocationList())
             {
-                dlgPurgeDrive(locEvent);
+                try
+                {
+                    locHandler(locEvent);
+                }
+                catch (Exception)
+                { dlgPurgeDrive -= locHandler; }
             }
-            catch (Exception)
-            { }
         }
     }
     /// <summary>
@@ -200,18 +205,21 @@ namespace PurgePluginConnection
             if (parPurge == 0) locEvent.pubPurge = false;
             else locEvent.pubPurge = true;
 
-            try
+            foreach (PurgePluginTypes.dlgPurgeEvent locHandler in dlgPurge.GetInvocationList())
             {
-                dlgPurge(locEvent);
+                try
+                {
+                    locHandler(locEvent);
+                }
+                catch (Exception)
+                { dlgPurge -= locHandler; }
             }
-            catch (Exception)
-            { }
         }
     }
 
     /// <summary>
-    /// Same pattern as the line and drive handlers: skipped when nobody is subscribed, and handler
-    /// exceptions are discarded.
+    /// Same pattern as the line and drive handlers: skipped when nobody is subscribed, and a
+    /// handler that throws is unsubscribed.
     /// </summary>
     public void pubPurgeDrivesNumberEventHandler(int parPurgeDrivesNumber)
     {
@@ -223,12 +231,15 @@ namespace PurgePluginConnection
             // Set event fields
             locEvent.pubPurgeDrivesNumber = parPurgeDrivesNumber;
 
-            try
+            foreach (PurgePluginTypes.dlgPurgeDrivesNumberEvent locHandler in dlgPurgeDrivesNumber.GetInvocationList())
             {
-                dlgPurgeDrivesNumber(locEvent);
+                try
+                {
+                    locHandler(locEvent);
+                }
+                catch (Exception)
+                { dlgPurgeDrivesNumber -= locHandler; }
             }
-            catch (Exception)
-            { }
         }
     }
     public void pubPurgeLinesNumberEventHandler(int parPurgeLinesNumber)
@@ -241,12 +252,15 @@ namespace PurgePluginConnection
             // Set event fields
             locEvent.pubPurgeLinesNumber = parPurgeLinesNumber;
 
-            try
+            foreach (PurgePluginTypes.dlgPurgeLinesNumberEvent locHandler in dlgPurgeLinesNumber.GetInvocationList())
             {
-                dlgPurgeLinesNumber(locEvent);
+                try
+                {
+                    locHandler(locEvent);
+                }
+                catch (Exception)
+                { dlgPurgeLinesNumber -= locHandler; }
             }
-            catch (Exception)
-            { }
         }
     }
 
@@ -272,33 +286,55 @@ namespace PurgePluginConnection
         #region Event Handling
 
         /// <summary>
-        /// These relays invoke their delegates without a null check. An event with no subscriber
-        /// throws NullReferenceException back to RemotePurgeServer, which swallows it.
+        /// These relays call each client in turn; a client that cannot be reached is unsubscribed,
+        /// so the others still get the event. An event with no subscriber throws
+        /// NullReferenceException back to RemotePurgeServer, which unsubscribes the relay until the
+        /// next pubStartMonitoring.
         /// </summary>
         public void pubPurgeEvent(PurgePluginTypes.PurgeEventArgs locEvent)
         {
             // This function gets called on the event sink (ie
             // app domain of the remoted client) from the client
             // class that raised the event. 
-            dlgPurge(locEvent);
+            foreach (PurgePluginTypes.dlgPurgeEvent locHandler in dlgPurge.GetInvocationList())
+            {
+                try { locHandler(locEvent); }
+                catch (Exception) { dlgPurge -= locHandler; }
+            }
         }
 
         public void pubPurgeLineEvent(PurgePluginTypes.PurgeLineEventArgs locEvent)
         {
-            dlgPurgeLine(locEvent);
+            foreach (PurgePluginTypes.dlgPurgeLineEvent locHandler in dlgPurgeLine.GetInvocationList())
+            {
+                try { locHandler(locEvent); }
+                catch (Exception) { dlgPurgeLine -= locHandler; }
+            }
         }
 
         public void pubPurgeDriveEvent(PurgePluginTypes.PurgeDriveEventArgs locEvent)
         {
-            dlgPurgeDrive(locEvent);
+            foreach (PurgePluginTypes.dlgPurgeDriveEvent locHandler in dlgPurgeDrive.GetInvocationList())
+            {
+                try { locHandler(locEvent); }
+                catch (Exception) { dlgPurgeDrive -= locHandler; }
+            }
         }
         public void pubPurgeDrivesNumberEvent(PurgePluginTypes.PurgeDrivesNumberEventArgs locEvent)
         {
-            dlgPurgeDrivesNumber(locEvent);
+            foreach (PurgePluginTypes.dlgPurgeDrivesNumberEvent locHandler in dlgPurgeDrivesNumber.GetInvocationList())
+            {
+                try { locHandler(locEvent); }
+                catch (Exception) { dlgPurgeDrivesNumber -= locHandler; }
+            }
         }
         public void pubPurgeLinesNumberEvent(PurgePluginTypes.PurgeLinesNumberEventArgs locEvent)
         {
-            dlgPurgeLinesNumber(locEvent);
+            foreach (PurgePluginTypes.dlgPurgeLinesNumberEvent locHandler in dlgPurgeLinesNumber.GetInvocationList())
+            {
+                try { locHandler(locEvent); }
+                catch (Exception) { dlgPurgeLinesNumber -= locHandler; }
+            }
         }
 
         #endregion Events Invocation

@@ -25,6 +25,7 @@ public class Server
             {
                 Console.WriteLine("Stopping service, please start it again if need...");
                 l_serviceController.Stop();
+                l_serviceController.WaitForStatus(ServiceControllerStatus.Stopped);
                 Console.WriteLine("Service was stopped");
             }
         }
@@ -47,8 +48,8 @@ public class Server
             l_serverHandler.pubStartServer();
             Console.ReadLine(); ;
         }
-        catch{
-            Console.WriteLine("Some exception!!!");
+        catch (Exception e){
+            Console.WriteLine("Some exception!!! " + e.Message);
         }
         // Runs even if starting the server threw.
         l_serverHandler.pubStopServer();

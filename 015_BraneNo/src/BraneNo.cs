@@ -19,6 +19,8 @@ namespace BraneNo
         private IContainer components;
         private NotifyIcon notifyIcon1;
         private LoggerServerHandler prvLoggerServerHandler;
+        // Why there is no server to start: the handler or the remoting setup failed.
+        private Exception prvServerException;
 
         public BraneNo()
         {
@@ -49,7 +51,7 @@ namespace BraneNo
             }
             catch (Exception e)
             {
-                eWhereDoesException = e;
+                eWhereDoesException = prvServerException = e;
             }
             try
             {
@@ -57,7 +59,7 @@ namespace BraneNo
             }
             catch (Exception e)
             {
-                eWhereDoesException = e;
+                eWhereDoesException = prvServerException = e;
             }
         }
 
@@ -83,15 +85,31 @@ namespace BraneNo
         /// </summary> 
         protected override void OnStart(string[] args)
         {
-            // Any exception is caught, including one from a handler that failed to construct, so
-            // the service still reports as started.
+            // A failure in the constructor or in starting the server fails the start, so the
+            // service never reports as started without a server.
+            if (prvServerException != null)
+                throw prvServerException;
             try
             {
                 prvLoggerServerHandler.pubStartServer();
             }
             catch (Exception)
             {
+                throw;
             }
+        }
+
+        /// <summary>
+        /// Pausing stops the logger server, and continuing starts it again.
+        /// </summary>
+        protected override void OnPause()
+        {
+            prvLoggerServerHandler.pubStopServer();
+        }
+
+        protected override void OnContinue()
+        {
+            prvLoggerServerHandler.pubStartServer();
         }
 
         /// <summary> 

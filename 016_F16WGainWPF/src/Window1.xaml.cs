@@ -201,7 +201,8 @@ namespace F16WGainWPF
             EnableControls(true);
             prbOperation.Value = 0;
             
-            lblOperationStatus.Content = "Complete.";
+            // A read or write that failed on the worker is reported, not shown as complete.
+            lblOperationStatus.Content = (e.Error == null) ? "Complete." : "Failed: " + e.Error.Message;
 
             // Rereading after the write makes the controls show what the device now holds.
             ReloadSettings(currentDevice);

@@ -268,9 +268,9 @@ namespace ServiceManager {
                     prvKillSerivice(a_service_desc);
                     prvUpdateServiceStates();
                 }
-                // After the kill, poll every 600 ms until this service reports Stopped. The
-                // controls stay disabled until then.
-                while (true) {
+                // After the kill, poll every 600 ms until this service reports Stopped, for about
+                // 30 s at most. The controls stay disabled until then.
+                for (int i = 0; i < 50; i++) {
                     Sleep_DoEvents (600);               
                     prvUpdateServiceStates();
                     if (a_servicec.Status == ServiceControllerStatus.Stopped) break;
@@ -357,9 +357,9 @@ namespace ServiceManager {
                     } //for
                     prvUpdateServiceStates();
                 }
-                // Poll every 200 ms until every service reports Stopped before the progress bar is
-                // reset and the controls are re-enabled.
-                while (true) {
+                // Poll every 200 ms until every service reports Stopped, for about 10 s at most,
+                // before the progress bar is reset and the controls are re-enabled.
+                for (int i = 0; i < 50; i++) {
                     Sleep_DoEvents(200);
                     prvUpdateServiceStates();
                     if (prvWasAllServicesStopped()) break;
@@ -390,6 +390,7 @@ namespace ServiceManager {
                 if (allProcesses.Length != 0) {
                     allProcesses [0].Kill();
                 }
+                foreach (var a_process in allProcesses) a_process.Dispose();
             } 
             catch {
             }

@@ -123,7 +123,9 @@ namespace ServiceManager
         private void prvStart_Click(object sender, EventArgs e)
         {
             // CurrentRow is null when the grid has no rows, for example when every service failed
-            // to load, and then this line throws.
+            // to load, and then there is nothing to start.
+            if (prvServiceDataGridView.CurrentRow == null)
+                return;
             ServiceDescription lvServiceDescription = prvFindController(prvServiceDataGridView.CurrentRow.Cells[0].Value.ToString());
             ServiceController lvServices = lvServiceDescription.pubServicesController;
             try
@@ -143,6 +145,8 @@ namespace ServiceManager
 
         private void prvStop_Click(object sender, EventArgs e)
         {
+            if (prvServiceDataGridView.CurrentRow == null)
+                return;
             // All buttons stay disabled until the end, because the wait loops below block the UI
             // thread and a second click must not start another stop.
             prvDisableAllButtons();
@@ -181,10 +185,9 @@ namespace ServiceManager
                     prvKillSerivice(lvServiceDescription);
                     prvUpdateServiceStates();
                 }
-                // This loop has no limit: it keeps polling until the service reports Stopped, so
-                // if the kill fails or the process cannot be found the click never returns and the
-                // buttons stay disabled.
-                while (true)
+                // Polls until the service reports Stopped, for about 10 seconds at most, so a kill
+                // that fails or finds no process still ends the click.
+                for (int lvWait = 0; lvWait < 50; lvWait++)
                 {
                     System.Threading.Thread.Sleep(200);
                     prvUpdateServiceStates();
@@ -284,9 +287,9 @@ namespace ServiceManager
 
                     prvUpdateServiceStates();
                 }
-                // No limit: the loop waits until every service reports Stopped, so one service
-                // that cannot be killed keeps the click from ever returning.
-                while ( true )
+                // Waits until every service reports Stopped, for about 10 seconds at most, so one
+                // service that cannot be killed does not keep the click from returning.
+                for (int lvWait = 0; lvWait < 50; lvWait++)
                 {
                     System.Threading.Thread.Sleep(200);
                     prvUpdateServiceStates();
@@ -327,6 +330,8 @@ namespace ServiceManager
                     // sharing that name keeps running.
                     lvProcesses[0].Kill();
                 }
+                foreach (Process lvProcess in lvProcesses)
+                    lvProcess.Dispose();
             }
             catch (Exception)
             {

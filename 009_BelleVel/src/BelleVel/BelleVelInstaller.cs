@@ -62,9 +62,9 @@ namespace BelleVel
                     defaultVal = "";
                     result = Module1.GetPrivateProfileString (sCommonSection, key, defaultVal, sbSetting, sbSetting.Capacity, inifile);
                     String Username = sbSetting.ToString();
-                    // A name already starting with '.' is left as it is. For example, "svc"
-                    // becomes ".\svc".
-                    if (Username[0] != '.')
+                    // A name already starting with '.' is left as it is, and an empty name stays
+                    // empty. For example, "svc" becomes ".\svc".
+                    if (Username.Length > 0 && Username[0] != '.')
                     {
                         // Prepend the '.' domainname so we can use local accounts
                         Username = ".\\";
