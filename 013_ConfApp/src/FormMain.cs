@@ -1031,7 +1031,7 @@ namespace ConfApp
 
 			// Size is saved only in the Normal state, after the initial layout, while visible and
 			// with a positive client area. In the other states only the window state is recorded.
-			if(locPluginNum != -1 && this.WindowState == FormWindowState.Normal &&
+			if(this.WindowState == FormWindowState.Normal &&
 				!prvDisableResize && this.Visible && ClientSize.Height > 0 && ClientSize.Width > 0)
 			{
 				locPluginInfo.pubSize.Height = this.ClientSize.Height;
@@ -1052,7 +1052,7 @@ namespace ConfApp
 			if(locPluginNum == -1)
 				return;
 			PluginInfo locPluginInfo = (PluginInfo)locHost.pubPluginsInfo[locPluginNum];
-			if(locPluginNum != -1 && this.WindowState == FormWindowState.Normal 
+			if(this.WindowState == FormWindowState.Normal 
 				&& !prvDisableResize && this.Visible && Location.X > 0 && Location.Y > 0)
 			{
 				locPluginInfo.pubLocation.X = Location.X;
