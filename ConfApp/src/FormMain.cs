@@ -77,7 +77,7 @@ namespace ConfApp
 				prvConfAppSettings = new ConfAppSettings();
 				prvConfAppSettings.pubWriteSettings();
 			}
-			/// в конструкторе к true (что означает что окно  активно)
+			// the constructor sets it to true: the window is active
 			prvConfAppSettings.pubVisible = true;
 			
 			InitializeComponent();
