@@ -183,7 +183,7 @@ namespace ConfApp
 		private void prvCheckPlugins()
 		{
 			string locMessage = "WELLAVEX Services are working properly";
-			bool balloonHotkey = false;
+			bool balloonError = false;
 			string locErrorString = "";
 			ServersState serversState = ServersState.STATE_NORMAL;
 			if(lbPlugin.Groups.Count == 0)
@@ -260,9 +260,9 @@ namespace ConfApp
 				{
 					if(!locPluginDscr.pubFirstConnectionAttempt)
 					{
-						// balloonHotkey is passed as the error flag. A lost connection shows the
+						// balloonError is passed as the error flag. A lost connection shows the
 						// error icon only once the first attempt has completed.
-						balloonHotkey = true;
+						balloonError = true;
 						locMessage = "Connection to the WELLAVEX services was lost, trying to reconnect...";
 					}
 					if(locPluginDscr.pubControlPlugin != null)
@@ -279,7 +279,7 @@ namespace ConfApp
 			{
 				case ServersState.STATE_NORMAL:
 					
-					ShowTipBalloon(balloonHotkey, locMessage);
+					ShowTipBalloon(balloonError, locMessage);
 					break;
 				// An empty service state leaves the tray icon and balloon untouched.
 				case ServersState.STATE_EMPTY:
