@@ -396,8 +396,7 @@ namespace ConfApp
 					// back through the reconnect branch on the next pass.
 					try
 					{
-						bool locSettingsConnectionStatus = locPluginDscr.pubConnection.pubCheckConnection();
-						locPluginDscr.pubConnected = locSettingsConnectionStatus;
+						locPluginDscr.pubConnected = locPluginDscr.pubConnection.pubCheckConnection();
 					}
 					finally
 					{
