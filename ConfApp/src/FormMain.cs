@@ -495,7 +495,7 @@ namespace ConfApp
 					locPluginDscr.pubFirstConnectionAttempt = true;
 					return locPluginDscr;
 		}
-		public void pubPanelVisibleChanged(object sender, System.EventArgs e)
+		public void FormMain_VisibleChanged(object sender, System.EventArgs e)
 		{
 			// Before the first Shown event, the stored visibility decides whether the window is
 			// visible. After it, the user's visibility is written back to the settings.
@@ -892,7 +892,7 @@ namespace ConfApp
 			this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
 			this.SizeChanged += new System.EventHandler(this.FormMain_SizeChanged);
 			this.Shown += new System.EventHandler(this.FormMain_Shown);
-			this.VisibleChanged += new System.EventHandler(this.pubPanelVisibleChanged);
+			this.VisibleChanged += new System.EventHandler(this.FormMain_VisibleChanged);
 			this.LocationChanged += new System.EventHandler(this.FormMain_LocationChanged);
 			this.pMain.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.timer1)).EndInit();
