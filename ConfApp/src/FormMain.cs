@@ -624,23 +624,23 @@ namespace ConfApp
 
 			// Each connection is attached to every other loaded plugin that asks for it by
 			// "<name>Connection", and also to its own plugin while it is not yet connected.
-			foreach(ListBarItem locBarItem1 in lbPlugin.Groups[lbPlugin.SelectedGroup.Key].Items)
+			foreach(ListBarItem locConnectionBarItem in lbPlugin.Groups[lbPlugin.SelectedGroup.Key].Items)
 			{
-				PluginDescriptor locPluginDscr1 = locBarItem1.Tag as PluginDescriptor;
+				PluginDescriptor locConnectionDscr = locConnectionBarItem.Tag as PluginDescriptor;
 				foreach(ListBarItem locBarItem in lbPlugin.Groups[lbPlugin.SelectedGroup.Key].Items)
 				{
 					PluginDescriptor locPluginDscr = locBarItem.Tag as PluginDescriptor;
-					if(locPluginDscr != locPluginDscr1)
+					if(locPluginDscr != locConnectionDscr)
 					{
-						if(locPluginDscr.pubPluginInstanse.NeedThisConnection(locPluginDscr1.pubPluginName + "Connection"))
+						if(locPluginDscr.pubPluginInstanse.NeedThisConnection(locConnectionDscr.pubPluginName + "Connection"))
 						{
-							locPluginDscr1.pubConnection.pubAttachToPlugin(locPluginDscr.pubPluginInstanse);
+							locConnectionDscr.pubConnection.pubAttachToPlugin(locPluginDscr.pubPluginInstanse);
 						}
 					}
 				}
-				if(!locPluginDscr1.pubConnected)
+				if(!locConnectionDscr.pubConnected)
 				{
-					locPluginDscr1.pubConnection.pubAttachToPlugin(locPluginDscr1.pubPluginInstanse);
+					locConnectionDscr.pubConnection.pubAttachToPlugin(locConnectionDscr.pubPluginInstanse);
 				}
 			}
 			// If no plugin matched the remembered name, the last loaded plugin is selected and
