@@ -1090,8 +1090,8 @@ namespace ConfApp
 					PluginInfo locPluginNode = (PluginInfo)locHostNode.Nodes[locPluginNum].Tag;
 					if(locPluginNode.pubIsChanged())
 					{
-						int locPluginNum1 = locPrevHostInfo.pubFindPlugin(locPluginNode.pubName);
-						PluginInfo locPluginInfo = (PluginInfo)locPrevHostInfo.pubPluginsInfo[locPluginNum1];
+						int locPrevPluginNum = locPrevHostInfo.pubFindPlugin(locPluginNode.pubName);
+						PluginInfo locPluginInfo = (PluginInfo)locPrevHostInfo.pubPluginsInfo[locPrevPluginNum];
 						locPluginInfo.pubPort = locPluginNode.pubPort;
 						locPluginInfo.pubEnable = locPluginNode.pubEnable;
 					}
