@@ -23,7 +23,7 @@ namespace ConfApp
 		{
 			// We need a base path that is always going to be accessible, in contrast to where we're started
 			// which could be from a network share or locked down machine.
-			string limbering_base = System.Windows.Forms.Application.StartupPath + "\\" + ConfigurationDefaultsFolderName + "\\";
+			string defaultsFolder = System.Windows.Forms.Application.StartupPath + "\\" + ConfigurationDefaultsFolderName + "\\";
 			// Defaults are only copied when missing, so a user's edited files are never
 			// overwritten.
 			String perUserFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\ConfApp\\";
@@ -34,7 +34,7 @@ namespace ConfApp
 
 			if (!File.Exists(perUserFolder + filename))
 			{
-				File.Copy(limbering_base + filename, perUserFolder + filename);
+				File.Copy(defaultsFolder + filename, perUserFolder + filename);
 			}
 		}
 
