@@ -77,7 +77,7 @@ namespace ConfApp
 				prvConfAppSettings = new ConfAppSettings();
 				prvConfAppSettings.pubWriteSettings();
 			}
-			/// в конструкторе к true (что означает что окно  активно)
+			// the constructor sets it to true: the window is active
 			prvConfAppSettings.pubVisible = true;
 			
 			InitializeComponent();
@@ -183,7 +183,7 @@ namespace ConfApp
 		private void prvCheckPlugins()
 		{
 			string locMessage = "WELLAVEX Services are working properly";
-			bool balloonHotkey = false;
+			bool balloonError = false;
 			string locErrorString = "";
 			ServersState serversState = ServersState.STATE_NORMAL;
 			if(lbPlugin.Groups.Count == 0)
@@ -260,9 +260,9 @@ namespace ConfApp
 				{
 					if(!locPluginDscr.pubFirstConnectionAttempt)
 					{
-						// balloonHotkey is passed as the error flag. A lost connection shows the
+						// balloonError is passed as the error flag. A lost connection shows the
 						// error icon only once the first attempt has completed.
-						balloonHotkey = true;
+						balloonError = true;
 						locMessage = "Connection to the WELLAVEX services was lost, trying to reconnect...";
 					}
 					if(locPluginDscr.pubControlPlugin != null)
@@ -279,7 +279,7 @@ namespace ConfApp
 			{
 				case ServersState.STATE_NORMAL:
 					
-					ShowTipBalloon(balloonHotkey, locMessage);
+					ShowTipBalloon(balloonError, locMessage);
 					break;
 				// An empty service state leaves the tray icon and balloon untouched.
 				case ServersState.STATE_EMPTY:
@@ -396,8 +396,7 @@ namespace ConfApp
 					// back through the reconnect branch on the next pass.
 					try
 					{
-						bool locSettingsConnectionStatus = locPluginDscr.pubConnection.pubCheckConnection();
-						locPluginDscr.pubConnected = locSettingsConnectionStatus;
+						locPluginDscr.pubConnected = locPluginDscr.pubConnection.pubCheckConnection();
 					}
 					finally
 					{
@@ -496,7 +495,7 @@ namespace ConfApp
 					locPluginDscr.pubFirstConnectionAttempt = true;
 					return locPluginDscr;
 		}
-		public void pubPanelVisibleChanged(object sender, System.EventArgs e)
+		public void FormMain_VisibleChanged(object sender, System.EventArgs e)
 		{
 			// Before the first Shown event, the stored visibility decides whether the window is
 			// visible. After it, the user's visibility is written back to the settings.
@@ -625,23 +624,23 @@ namespace ConfApp
 
 			// Each connection is attached to every other loaded plugin that asks for it by
 			// "<name>Connection", and also to its own plugin while it is not yet connected.
-			foreach(ListBarItem locBarItem1 in lbPlugin.Groups[lbPlugin.SelectedGroup.Key].Items)
+			foreach(ListBarItem locConnectionBarItem in lbPlugin.Groups[lbPlugin.SelectedGroup.Key].Items)
 			{
-				PluginDescriptor locPluginDscr1 = locBarItem1.Tag as PluginDescriptor;
+				PluginDescriptor locConnectionDscr = locConnectionBarItem.Tag as PluginDescriptor;
 				foreach(ListBarItem locBarItem in lbPlugin.Groups[lbPlugin.SelectedGroup.Key].Items)
 				{
 					PluginDescriptor locPluginDscr = locBarItem.Tag as PluginDescriptor;
-					if(locPluginDscr != locPluginDscr1)
+					if(locPluginDscr != locConnectionDscr)
 					{
-						if(locPluginDscr.pubPluginInstanse.NeedThisConnection(locPluginDscr1.pubPluginName + "Connection"))
+						if(locPluginDscr.pubPluginInstanse.NeedThisConnection(locConnectionDscr.pubPluginName + "Connection"))
 						{
-							locPluginDscr1.pubConnection.pubAttachToPlugin(locPluginDscr.pubPluginInstanse);
+							locConnectionDscr.pubConnection.pubAttachToPlugin(locPluginDscr.pubPluginInstanse);
 						}
 					}
 				}
-				if(!locPluginDscr1.pubConnected)
+				if(!locConnectionDscr.pubConnected)
 				{
-					locPluginDscr1.pubConnection.pubAttachToPlugin(locPluginDscr1.pubPluginInstanse);
+					locConnectionDscr.pubConnection.pubAttachToPlugin(locConnectionDscr.pubPluginInstanse);
 				}
 			}
 			// If no plugin matched the remembered name, the last loaded plugin is selected and
@@ -893,7 +892,7 @@ namespace ConfApp
 			this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
 			this.SizeChanged += new System.EventHandler(this.FormMain_SizeChanged);
 			this.Shown += new System.EventHandler(this.FormMain_Shown);
-			this.VisibleChanged += new System.EventHandler(this.pubPanelVisibleChanged);
+			this.VisibleChanged += new System.EventHandler(this.FormMain_VisibleChanged);
 			this.LocationChanged += new System.EventHandler(this.FormMain_LocationChanged);
 			this.pMain.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.timer1)).EndInit();
@@ -1091,8 +1090,8 @@ namespace ConfApp
 					PluginInfo locPluginNode = (PluginInfo)locHostNode.Nodes[locPluginNum].Tag;
 					if(locPluginNode.pubIsChanged())
 					{
-						int locPluginNum1 = locPrevHostInfo.pubFindPlugin(locPluginNode.pubName);
-						PluginInfo locPluginInfo = (PluginInfo)locPrevHostInfo.pubPluginsInfo[locPluginNum1];
+						int locPrevPluginNum = locPrevHostInfo.pubFindPlugin(locPluginNode.pubName);
+						PluginInfo locPluginInfo = (PluginInfo)locPrevHostInfo.pubPluginsInfo[locPrevPluginNum];
 						locPluginInfo.pubPort = locPluginNode.pubPort;
 						locPluginInfo.pubEnable = locPluginNode.pubEnable;
 					}
