@@ -379,7 +379,7 @@ namespace PurgePlugin
                 prvLevel[locChannelsCounter].pubSetVuLevelPrecision(LevelPrecision);
                 prvLevel[locChannelsCounter].pubSetLevelPostfix(" Mb");
                 prvLevel[locChannelsCounter].pubSetBarType(true);
-                prvLevel[locChannelsCounter].pubSetLineNumber((int)(locChannelsCounter));
+                prvLevel[locChannelsCounter].pubSetLineNumber(locChannelsCounter);
                 prvLevel[locChannelsCounter].pubSetLineName(locLineName);
                 prvLevel[locChannelsCounter].pubSetLineMode(prvCollapseLineMode(mode));
                 prvLevel[locChannelsCounter].pubEnableTriggerLevel(true);
@@ -396,8 +396,8 @@ namespace PurgePlugin
                 prvLevel[locChannelsCounter].pubSetVuLevelRange(locMaxCollectedVoltage);
                 prvLevel[locChannelsCounter].pubSetGreenVuLevel(locStartLedFlashing);
                 prvLevel[locChannelsCounter].pubSetYellowVuLevel(locMaxPoint);
-                prvLevel[locChannelsCounter].pubSetdBmLevel((float)dbmValue);
-                prvLevel[locChannelsCounter].pubSetLevel((int)loc_level);
+                prvLevel[locChannelsCounter].pubSetdBmLevel(dbmValue);
+                prvLevel[locChannelsCounter].pubSetLevel(loc_level);
                 prvLevel[locChannelsCounter].Visible = false;
                 prvLevel[locChannelsCounter].pubTriggerLevelHandler += new TriggerLevelHandlerI(prvDrawTriggerEvent);
                 prvLevel[locChannelsCounter].pubLineModeHandler += new LineModeHandlerI(prvLineModeEvent);
@@ -1230,7 +1230,7 @@ namespace PurgePlugin
                     prvLineAllocSpace[locLines] = (int)(cff * prvLineAllocSpace[locLines]);
                     if (prvLineAllocSpace[locLines] <= 0)
                         prvLineAllocSpace[locLines] = 1;
-                    locParameterValue1.pubParameterValue = ((int)(prvLineAllocSpace[locLines])).ToString();
+                    locParameterValue1.pubParameterValue = prvLineAllocSpace[locLines].ToString();
                     prvPurgeDriveAllocSpace[parDriveNumber] += prvLineAllocSpace[locLines];
                     locChangedParametersValues.Add(locParameterValue1);
                 }
