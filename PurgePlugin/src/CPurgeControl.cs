@@ -354,10 +354,10 @@ namespace PurgePlugin
                 // prvInitializeConfigParameters replaces them with the line's real limit and
                 // range.
                 int locTriggerLevel = 700;
-                float dbmValue = 0;
+                float locUsedSpace = 0;
                 try
                 {
-                    dbmValue = prvPurgeControl.pubGetLineUsedSpace(0, locChannelsCounter);
+                    locUsedSpace = prvPurgeControl.pubGetLineUsedSpace(0, locChannelsCounter);
                     prvLineStoragePathSettingName[locChannelsCounter] = prvPurgeControl.pubGetLineStoragePathSettingName(0, locChannelsCounter);
                 } catch
                 {
@@ -365,8 +365,8 @@ namespace PurgePlugin
                 }
 
                 // A negative reading, or one left at 0 by a failed read, is shown as 0 Mb.
-                if (dbmValue <= 0)
-                    dbmValue = 0;
+                if (locUsedSpace <= 0)
+                    locUsedSpace = 0;
 
                 prvLevel[locChannelsCounter] = new VuMeter();
                 prvLevel[locChannelsCounter].pubSetFirstBrushGrayCollor(prvActRecUsgColor);
@@ -396,7 +396,7 @@ namespace PurgePlugin
                 prvLevel[locChannelsCounter].pubSetVuLevelRange(locMaxCollectedVoltage);
                 prvLevel[locChannelsCounter].pubSetGreenVuLevel(locStartLedFlashing);
                 prvLevel[locChannelsCounter].pubSetYellowVuLevel(locMaxPoint);
-                prvLevel[locChannelsCounter].pubSetdBmLevel(dbmValue);
+                prvLevel[locChannelsCounter].pubSetdBmLevel(locUsedSpace);
                 prvLevel[locChannelsCounter].pubSetLevel(loc_level);
                 prvLevel[locChannelsCounter].Visible = false;
                 prvLevel[locChannelsCounter].pubTriggerLevelHandler += new TriggerLevelHandlerI(prvDrawTriggerEvent);
