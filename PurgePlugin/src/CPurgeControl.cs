@@ -339,10 +339,10 @@ namespace PurgePlugin
             prvLineStoragePathSettingName = new String[prvWholeLinesNumber];
             prvLineAllocSpace = new int[prvWholeLinesNumber];
 
-            const float locMinCollectedVoltage = 0;
-            const float locMaxCollectedVoltage = 1000;
-            const float locStartLedFlashing = (float)1;
-            const float locMaxPoint = (float)1;
+            const float locVuLevelMin = 0;
+            const float locVuLevelRange = 1000;
+            const float locGreenVuLevel = (float)1;
+            const float locYellowVuLevel = (float)1;
             const String LevelPrecision = "f0";
 
             for (int locChannelsCounter = 0; locChannelsCounter < prvWholeLinesNumber; locChannelsCounter++)
@@ -392,10 +392,10 @@ namespace PurgePlugin
                 }
 
                 prvLevel[locChannelsCounter].pubSetTriggerLevel((float)locTriggerLevel);
-                prvLevel[locChannelsCounter].pubSetVuLevelMin(locMinCollectedVoltage);
-                prvLevel[locChannelsCounter].pubSetVuLevelRange(locMaxCollectedVoltage);
-                prvLevel[locChannelsCounter].pubSetGreenVuLevel(locStartLedFlashing);
-                prvLevel[locChannelsCounter].pubSetYellowVuLevel(locMaxPoint);
+                prvLevel[locChannelsCounter].pubSetVuLevelMin(locVuLevelMin);
+                prvLevel[locChannelsCounter].pubSetVuLevelRange(locVuLevelRange);
+                prvLevel[locChannelsCounter].pubSetGreenVuLevel(locGreenVuLevel);
+                prvLevel[locChannelsCounter].pubSetYellowVuLevel(locYellowVuLevel);
                 prvLevel[locChannelsCounter].pubSetdBmLevel(locUsedSpace);
                 prvLevel[locChannelsCounter].pubSetLevel(loc_level);
                 prvLevel[locChannelsCounter].Visible = false;
