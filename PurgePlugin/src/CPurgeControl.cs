@@ -450,9 +450,9 @@ namespace PurgePlugin
         /// </summary>
         private float prvAnalyzeAllocSpace(int parDriveNumber)
         {
-            int locUnsignedAllocatingSpace = prvPurgeDriveUsedSpace[parDriveNumber] + prvPurgeDriveFreeSpace[parDriveNumber] -
+            int locUsableSpace = prvPurgeDriveUsedSpace[parDriveNumber] + prvPurgeDriveFreeSpace[parDriveNumber] -
                     prvMinPurgeDriveFreeSpace[parDriveNumber];
-            return ((float)prvPurgeDriveAllocSpace[parDriveNumber]) / ((float)locUnsignedAllocatingSpace);
+            return ((float)prvPurgeDriveAllocSpace[parDriveNumber]) / ((float)locUsableSpace);
         }
 
         private Boolean prvValidateAllocSpace(int parDriveNumber)
