@@ -1129,9 +1129,7 @@ namespace PurgePlugin
 
         public void pubPurgeLineEvent(PurgeLineEventArgs locEvent)
         {
-            int locLineNumber = locEvent.pubLineNumber;
-            int locUsedDiskSpace = locEvent.pubUsedDiskSpace;
-            prvLevel[locLineNumber].pubSetdBmLevel((float)locUsedDiskSpace);
+            prvLevel[locEvent.pubLineNumber].pubSetdBmLevel((float)locEvent.pubUsedDiskSpace);
         }
 
         public void pubPurgeDriveEvent(PurgeDriveEventArgs locEvent)
