@@ -149,7 +149,7 @@ namespace PurgePlugin
                 return;
             float multiplier = ((float)drive_max_allocatable/(float)drive_alloc);
 
-            ArrayList retu = new ArrayList();
+            ArrayList changes = new ArrayList();
             for (int i = 0; i < nlines; i++)    // for each line
             {
                 Trace.WriteLine("(PurgePlugin) " + i + " " + purgeInfo.pubGetLineStoragePathSettingName(0, i));
@@ -167,11 +167,11 @@ namespace PurgePlugin
                     if (newsize <= 0)
                         newsize = 1;
                     para1.pubParameterValue = newsize.ToString();
-                    retu.Add(para1);
+                    changes.Add(para1);
                 }
             }
             // All changed quotas go out in one call after the loop.
-            loggerConfig.SetParameterValues1(retu);
+            loggerConfig.SetParameterValues1(changes);
         }
         void driveviews_AutoAllocChanged(int index, bool value)
         {
