@@ -514,7 +514,7 @@ namespace PurgePlugin
                 prvSwitchViewMode(ViewModes.undefinedView);
                 // Removal loops over the current prvDrivesNumber, so it must run before the new
                 // count is stored.
-                prvDisposeDrivesLevels();
+                prvRemoveDrivesLevels();
                 prvDrivesNumber = parDrivesNumber;
                 if (prvIsICommonParametersValid())
                 {
@@ -524,7 +524,7 @@ namespace PurgePlugin
                 prvSwitchViewMode(ViewModes.loggerStatusView);
             } else
             {
-                prvDisposeDrivesLevels();
+                prvRemoveDrivesLevels();
                 prvDrivesNumber = parDrivesNumber;
                 if (prvIsICommonParametersValid())
                     prvInitializeDrivesLevels();
@@ -576,7 +576,7 @@ namespace PurgePlugin
         /// Controls are only removed from the panel here; the arrays still hold them until the next
         /// build replaces them.
         /// </summary>
-        private void prvDisposeDrivesLevels()
+        private void prvRemoveDrivesLevels()
         {
             panel1.Controls.Remove(prvDiskSizeLabel);
             panel1.Controls.Remove(prvAllocLabel);
