@@ -339,10 +339,10 @@ namespace PurgePlugin
             prvLineStoragePathSettingName = new String[prvWholeLinesNumber];
             prvLineAllocSpace = new int[prvWholeLinesNumber];
 
-            const float locMinCollectedVoltage = 0;
-            const float locMaxCollectedVoltage = 1000;
-            const float locStartLedFlashing = (float)1;
-            const float locMaxPoint = (float)1;
+            const float locVuLevelMin = 0;
+            const float locVuLevelRange = 1000;
+            const float locGreenVuLevel = (float)1;
+            const float locYellowVuLevel = (float)1;
             const String LevelPrecision = "f0";
 
             for (int locChannelsCounter = 0; locChannelsCounter < prvWholeLinesNumber; locChannelsCounter++)
@@ -354,10 +354,10 @@ namespace PurgePlugin
                 // prvInitializeConfigParameters replaces them with the line's real limit and
                 // range.
                 int locTriggerLevel = 700;
-                float dbmValue = 0;
+                float locUsedSpace = 0;
                 try
                 {
-                    dbmValue = prvPurgeControl.pubGetLineUsedSpace(0, locChannelsCounter);
+                    locUsedSpace = prvPurgeControl.pubGetLineUsedSpace(0, locChannelsCounter);
                     prvLineStoragePathSettingName[locChannelsCounter] = prvPurgeControl.pubGetLineStoragePathSettingName(0, locChannelsCounter);
                 } catch
                 {
@@ -365,8 +365,8 @@ namespace PurgePlugin
                 }
 
                 // A negative reading, or one left at 0 by a failed read, is shown as 0 Mb.
-                if (dbmValue <= 0)
-                    dbmValue = 0;
+                if (locUsedSpace <= 0)
+                    locUsedSpace = 0;
 
                 prvLevel[locChannelsCounter] = new VuMeter();
                 prvLevel[locChannelsCounter].pubSetFirstBrushGrayCollor(prvActRecUsgColor);
@@ -379,7 +379,7 @@ namespace PurgePlugin
                 prvLevel[locChannelsCounter].pubSetVuLevelPrecision(LevelPrecision);
                 prvLevel[locChannelsCounter].pubSetLevelPostfix(" Mb");
                 prvLevel[locChannelsCounter].pubSetBarType(true);
-                prvLevel[locChannelsCounter].pubSetLineNumber((int)(locChannelsCounter));
+                prvLevel[locChannelsCounter].pubSetLineNumber(locChannelsCounter);
                 prvLevel[locChannelsCounter].pubSetLineName(locLineName);
                 prvLevel[locChannelsCounter].pubSetLineMode(prvCollapseLineMode(mode));
                 prvLevel[locChannelsCounter].pubEnableTriggerLevel(true);
@@ -392,12 +392,12 @@ namespace PurgePlugin
                 }
 
                 prvLevel[locChannelsCounter].pubSetTriggerLevel((float)locTriggerLevel);
-                prvLevel[locChannelsCounter].pubSetVuLevelMin(locMinCollectedVoltage);
-                prvLevel[locChannelsCounter].pubSetVuLevelRange(locMaxCollectedVoltage);
-                prvLevel[locChannelsCounter].pubSetGreenVuLevel(locStartLedFlashing);
-                prvLevel[locChannelsCounter].pubSetYellowVuLevel(locMaxPoint);
-                prvLevel[locChannelsCounter].pubSetdBmLevel((float)dbmValue);
-                prvLevel[locChannelsCounter].pubSetLevel((int)loc_level);
+                prvLevel[locChannelsCounter].pubSetVuLevelMin(locVuLevelMin);
+                prvLevel[locChannelsCounter].pubSetVuLevelRange(locVuLevelRange);
+                prvLevel[locChannelsCounter].pubSetGreenVuLevel(locGreenVuLevel);
+                prvLevel[locChannelsCounter].pubSetYellowVuLevel(locYellowVuLevel);
+                prvLevel[locChannelsCounter].pubSetdBmLevel(locUsedSpace);
+                prvLevel[locChannelsCounter].pubSetLevel(loc_level);
                 prvLevel[locChannelsCounter].Visible = false;
                 prvLevel[locChannelsCounter].pubTriggerLevelHandler += new TriggerLevelHandlerI(prvDrawTriggerEvent);
                 prvLevel[locChannelsCounter].pubLineModeHandler += new LineModeHandlerI(prvLineModeEvent);
@@ -450,9 +450,9 @@ namespace PurgePlugin
         /// </summary>
         private float prvAnalyzeAllocSpace(int parDriveNumber)
         {
-            int locUnsignedAllocatingSpace = prvPurgeDriveUsedSpace[parDriveNumber] + prvPurgeDriveFreeSpace[parDriveNumber] -
+            int locUsableSpace = prvPurgeDriveUsedSpace[parDriveNumber] + prvPurgeDriveFreeSpace[parDriveNumber] -
                     prvMinPurgeDriveFreeSpace[parDriveNumber];
-            return ((float)prvPurgeDriveAllocSpace[parDriveNumber]) / ((float)locUnsignedAllocatingSpace);
+            return ((float)prvPurgeDriveAllocSpace[parDriveNumber]) / ((float)locUsableSpace);
         }
 
         private Boolean prvValidateAllocSpace(int parDriveNumber)
@@ -514,7 +514,7 @@ namespace PurgePlugin
                 prvSwitchViewMode(ViewModes.undefinedView);
                 // Removal loops over the current prvDrivesNumber, so it must run before the new
                 // count is stored.
-                prvDisposeDrivesLevels();
+                prvRemoveDrivesLevels();
                 prvDrivesNumber = parDrivesNumber;
                 if (prvIsICommonParametersValid())
                 {
@@ -524,7 +524,7 @@ namespace PurgePlugin
                 prvSwitchViewMode(ViewModes.loggerStatusView);
             } else
             {
-                prvDisposeDrivesLevels();
+                prvRemoveDrivesLevels();
                 prvDrivesNumber = parDrivesNumber;
                 if (prvIsICommonParametersValid())
                     prvInitializeDrivesLevels();
@@ -576,7 +576,7 @@ namespace PurgePlugin
         /// Controls are only removed from the panel here; the arrays still hold them until the next
         /// build replaces them.
         /// </summary>
-        private void prvDisposeDrivesLevels()
+        private void prvRemoveDrivesLevels()
         {
             panel1.Controls.Remove(prvDiskSizeLabel);
             panel1.Controls.Remove(prvAllocLabel);
@@ -1129,9 +1129,7 @@ namespace PurgePlugin
 
         public void pubPurgeLineEvent(PurgeLineEventArgs locEvent)
         {
-            int locLineNumber = locEvent.pubLineNumber;
-            int locUsedDiskSpace = locEvent.pubUsedDiskSpace;
-            prvLevel[locLineNumber].pubSetdBmLevel((float)locUsedDiskSpace);
+            prvLevel[locEvent.pubLineNumber].pubSetdBmLevel((float)locEvent.pubUsedDiskSpace);
         }
 
         public void pubPurgeDriveEvent(PurgeDriveEventArgs locEvent)
@@ -1230,7 +1228,7 @@ namespace PurgePlugin
                     prvLineAllocSpace[locLines] = (int)(cff * prvLineAllocSpace[locLines]);
                     if (prvLineAllocSpace[locLines] <= 0)
                         prvLineAllocSpace[locLines] = 1;
-                    locParameterValue1.pubParameterValue = ((int)(prvLineAllocSpace[locLines])).ToString();
+                    locParameterValue1.pubParameterValue = prvLineAllocSpace[locLines].ToString();
                     prvPurgeDriveAllocSpace[parDriveNumber] += prvLineAllocSpace[locLines];
                     locChangedParametersValues.Add(locParameterValue1);
                 }
