@@ -164,52 +164,52 @@ namespace PurgeServer
         public int m_dwCookie;
         
         /// <summary>
-        /// A_1, A_2 and A_3 arrive in the order of IPurgeEvents.PurgeLine: channel number, line
+        /// The arguments arrive in the order of IPurgeEvents.PurgeLine: channel number, line
         /// number, used disk space.
         /// </summary>
-        public void PurgeLine(int A_1, int A_2, int A_3) {
+        public void PurgeLine(int parChannelNumber, int parLineNumber, int parUsedDiskSpace) {
             // The server calls every advised sink for every event, since each added handler has
             // its own sink. This null check is what makes a sink made for another event ignore
             // this one.
             if ((this.m_PurgeLineDelegate != null)) {
-                this.m_PurgeLineDelegate.Invoke(A_1, A_2, A_3);
+                this.m_PurgeLineDelegate.Invoke(parChannelNumber, parLineNumber, parUsedDiskSpace);
             }
         }
         
         /// <summary>
-        /// A_1 to A_4 follow IPurgeEvents.PurgeDrive: drive as a string, channel number, used disk
+        /// The arguments follow IPurgeEvents.PurgeDrive: drive as a string, channel number, used disk
         /// space, free disk space.
         /// </summary>
-        public void PurgeDrive(string A_1, int A_2, int A_3, int A_4) {
+        public void PurgeDrive(string parDrive, int parChannelNumber, int parUsedDiskSpace, int parFreeDiskSpace) {
             if ((this.m_PurgeDriveDelegate != null)) {
-                this.m_PurgeDriveDelegate.Invoke(A_1, A_2, A_3, A_4);
+                this.m_PurgeDriveDelegate.Invoke(parDrive, parChannelNumber, parUsedDiskSpace, parFreeDiskSpace);
             }
         }
         
         /// <summary>
-        /// A_1 is the parPurge value of IPurgeEvents.Purge, passed on unchanged.
+        /// parPurge is the value of IPurgeEvents.Purge, passed on unchanged.
         /// </summary>
-        public void Purge(int A_1) {
+        public void Purge(int parPurge) {
             if ((this.m_PurgeDelegate != null)) {
-                this.m_PurgeDelegate.Invoke(A_1);
+                this.m_PurgeDelegate.Invoke(parPurge);
             }
         }
         
         /// <summary>
-        /// A_1 is the new drive count from IPurgeEvents.PurgeDrivesNumber.
+        /// parPurgeDrivesNumber is the new drive count from IPurgeEvents.PurgeDrivesNumber.
         /// </summary>
-        public void PurgeDrivesNumber(int A_1) {
+        public void PurgeDrivesNumber(int parPurgeDrivesNumber) {
             if ((this.m_PurgeDrivesNumberDelegate != null)) {
-                this.m_PurgeDrivesNumberDelegate.Invoke(A_1);
+                this.m_PurgeDrivesNumberDelegate.Invoke(parPurgeDrivesNumber);
             }
         }
         
         /// <summary>
-        /// A_1 is the new line count from IPurgeEvents.PurgeLinesNumber.
+        /// parPurgeLinesNumber is the new line count from IPurgeEvents.PurgeLinesNumber.
         /// </summary>
-        public void PurgeLinesNumber(int A_1) {
+        public void PurgeLinesNumber(int parPurgeLinesNumber) {
             if ((this.m_PurgeLinesNumberDelegate != null)) {
-                this.m_PurgeLinesNumberDelegate.Invoke(A_1);
+                this.m_PurgeLinesNumberDelegate.Invoke(parPurgeLinesNumber);
             }
         }
         
