@@ -333,7 +333,7 @@ namespace PurgeServer
             // be attached.
             tempGuid = new System.Guid(new byte[] { 241, 81, 145, 145, 170, 90, 111, 67, 160, 188, 52, 182, 58, 172, 179, 168 });
             ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(this.m_wkConnectionPointContainer.Target)).FindConnectionPoint(ref tempGuid, out tempConnectionPoint);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(tempConnectionPoint));
+            this.m_ConnectionPoint = tempConnectionPoint;
             // This replaces the list. That is only harmless because Init runs just when the
             // connection point is null, and the list is null at those times as well.
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
