@@ -32,10 +32,10 @@ namespace PurgePluginConnection
         /// The event interface must be fetched here, because connect and disconnect do nothing
         /// without it.
         /// </summary>
-        public void pubAttachToPlugin(Common.IPlugin parILoggerControl)
+        public void pubAttachToPlugin(Common.IPlugin parIPurgePluginControl)
         {
             // Plugin API
-            prvIPurgePluginControl = (PurgePluginTypes.IPurgePluginControl)parILoggerControl;
+            prvIPurgePluginControl = (PurgePluginTypes.IPurgePluginControl)parIPurgePluginControl;
             prvIPurgeEvent = prvIPurgePluginControl.pubGetIPurgeEventInterface();
         }
 
