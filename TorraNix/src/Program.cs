@@ -33,11 +33,11 @@ namespace TorraNix
                     installArgs[0] = args[0];
                     Array.Copy(args, 2, installArgs, 1, installArgs.Length - 1);
                     AppDomain ad = AppDomain.CreateDomain("execDom");
-                    string installSvcUtilApMigratedtPath = typeof(object).Assembly.Location;
+                    string objectAssemblyPath = typeof(object).Assembly.Location;
                     // Takes the folder of the assembly that defines System.Object, cutting at the
                     // last backslash.
-                    StringBuilder publicDependencyLocationAPMigrated = new StringBuilder(installSvcUtilApMigratedtPath.Substring(0, installSvcUtilApMigratedtPath.LastIndexOf("\\")));
-                    publicDependencyLocationAPMigrated.Append("\\InstallUtil.exe");
+                    StringBuilder installUtilPath = new StringBuilder(objectAssemblyPath.Substring(0, objectAssemblyPath.LastIndexOf("\\")));
+                    installUtilPath.Append("\\InstallUtil.exe");
 
                     SelfInstaller.InstallMe();
                 }
@@ -48,9 +48,9 @@ namespace TorraNix
                     uninstallArgs[1] = args[0];
                     uninstallArgs[0] = "/u";
                     AppDomain ad = AppDomain.CreateDomain("execDom");
-                    string installSvcUtilApMigratedtPath = typeof(object).Assembly.Location;
-                    StringBuilder publicDependencyLocationAPMigrated = new StringBuilder(installSvcUtilApMigratedtPath.Substring(0, installSvcUtilApMigratedtPath.LastIndexOf("\\")));
-                    publicDependencyLocationAPMigrated.Append("\\InstallUtil.exe");
+                    string objectAssemblyPath = typeof(object).Assembly.Location;
+                    StringBuilder installUtilPath = new StringBuilder(objectAssemblyPath.Substring(0, objectAssemblyPath.LastIndexOf("\\")));
+                    installUtilPath.Append("\\InstallUtil.exe");
 
 
                     SelfInstaller.UninstallMe();
