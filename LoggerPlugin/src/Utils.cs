@@ -41,20 +41,20 @@ namespace LoggerPlugin
         {
             if (shortname == null)
                 return ("");
-            String stored=shortname.ToUpper();
-            if (stored == "CNT")
+            String upper=shortname.ToUpper();
+            if (upper == "CNT")
                 return "continuous";
-            else if (stored == "VOX")
+            else if (upper == "VOX")
                 return "vox";
-            else if (stored == "OFF")
+            else if (upper == "OFF")
                 return "disable";
-            else if (stored == "LPS")
+            else if (upper == "LPS")
                 return "loopstart";
-            else if (stored == "EXT")
+            else if (upper == "EXT")
                 return "external";
-            else if (stored == "CMP")
+            else if (upper == "CMP")
                 return "complex";
-            else if (stored == "N/A")
+            else if (upper == "N/A")
                 return "not available";
             return null;
         }
