@@ -35,73 +35,73 @@ namespace LoggerServer
 
         public IReflectionEvents_LevelArrayEventHandler m_LevelArrayDelegate;
 
-        public void Level(int A_1, int A_2, int A_3, double A_4, int A_5)
+        public void Level(int parChannelNumber, int parLineNumber, int parLevel, double parDBmLevel, int parEnableRecord)
         {
             if (m_LevelDelegate != null)
             {
-                m_LevelDelegate(A_1, A_2, A_3, A_4, A_5);
+                m_LevelDelegate(parChannelNumber, parLineNumber, parLevel, parDBmLevel, parEnableRecord);
             }
         }
 
-        public void TrigerLevel(int A_1, int A_2, int A_3)
+        public void TrigerLevel(int parChannelNumber, int parLineNumber, int parTrigerLevel)
         {
             if (m_TrigerLevelDelegate != null)
             {
-                m_TrigerLevelDelegate(A_1, A_2, A_3);
+                m_TrigerLevelDelegate(parChannelNumber, parLineNumber, parTrigerLevel);
             }
         }
 
-        public void VoxMode(int A_1, int A_2, string A_3)
+        public void VoxMode(int parChannelNumber, int parLineNumber, string parVoxMode)
         {
             if (m_VoxModeDelegate != null)
             {
-                m_VoxModeDelegate(A_1, A_2, A_3);
+                m_VoxModeDelegate(parChannelNumber, parLineNumber, parVoxMode);
             }
         }
 
-        public void ChannelInfo(int A_1, string A_2)
+        public void ChannelInfo(int parChannelNumber, string parChannelInfo)
         {
             if (m_ChannelInfoDelegate != null)
             {
-                m_ChannelInfoDelegate(A_1, A_2);
+                m_ChannelInfoDelegate(parChannelNumber, parChannelInfo);
             }
         }
 
         /// <summary>
-        /// A_3 arrives as a signed byte and is passed on unchanged.
+        /// DiskLatter arrives as a signed byte and is passed on unchanged.
         /// </summary>
-        public void AllocatedSpace(int A_1, double A_2, sbyte A_3)
+        public void AllocatedSpace(int parChannelNumber, double AllocatedSpace, sbyte DiskLatter)
         {
             if (m_AllocatedSpaceDelegate != null)
             {
-                m_AllocatedSpaceDelegate(A_1, A_2, A_3);
+                m_AllocatedSpaceDelegate(parChannelNumber, AllocatedSpace, DiskLatter);
             }
         }
 
-        public void LocalPath(int A_1, string A_2)
+        public void LocalPath(int parChannelNumber, string parLocalPath)
         {
             if (m_LocalPathDelegate != null)
             {
-                m_LocalPathDelegate(A_1, A_2);
+                m_LocalPathDelegate(parChannelNumber, parLocalPath);
             }
         }
 
-        public void LineName(int A_1, int A_2, string A_3)
+        public void LineName(int parChannelNumber, int parLineNumber, string parLineName)
         {
             if (m_LineNameDelegate != null)
             {
-                m_LineNameDelegate(A_1, A_2, A_3);
+                m_LineNameDelegate(parChannelNumber, parLineNumber, parLineName);
             }
         }
 
         /// <summary>
-        /// A_2 is forwarded as the object the server sent, with no conversion or copy made here.
+        /// parLevel is forwarded as the object the server sent, with no conversion or copy made here.
         /// </summary>
-        public void LevelArray(int A_1, object A_2)
+        public void LevelArray(int parChannelNumber, object parLevel)
         {
             if (m_LevelArrayDelegate != null)
             {
-                m_LevelArrayDelegate(A_1, A_2);
+                m_LevelArrayDelegate(parChannelNumber, parLevel);
             }
         }
 
