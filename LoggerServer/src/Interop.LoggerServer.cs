@@ -465,12 +465,12 @@ namespace LoggerServer
         }
 
         /// <summary>
-        /// A_1 must implement IConnectionPointContainer, otherwise the cast throws
+        /// RCWObj must implement IConnectionPointContainer, otherwise the cast throws
         /// InvalidCastException. Nothing connects to the server until the first handler is added.
         /// </summary>
-        public IReflectionEvents_EventProvider(object A_1)
+        public IReflectionEvents_EventProvider(object RCWObj)
         {
-            m_wkConnectionPointContainer = new WeakReference((IConnectionPointContainer)A_1, false);
+            m_wkConnectionPointContainer = new WeakReference((IConnectionPointContainer)RCWObj, false);
         }
 
         /// <summary>
