@@ -18,10 +18,10 @@ public class Server
             Console.WriteLine("Service status: " + l_serviceController.Status.ToString());
             // The flag is true only when the service is stopped or already stopping; any other
             // status, including paused or starting, leads to a Stop call.
-            bool runningServiceExists = l_serviceController.Status == ServiceControllerStatus.Stopped ||
+            bool l_serviceStopped = l_serviceController.Status == ServiceControllerStatus.Stopped ||
                                 l_serviceController.Status == ServiceControllerStatus.StopPending;
 
-            if (!runningServiceExists)
+            if (!l_serviceStopped)
             {
                 Console.WriteLine("Stopping service, please start it again if need...");
                 l_serviceController.Stop();
