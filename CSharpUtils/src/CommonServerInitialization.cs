@@ -11,8 +11,8 @@ namespace CSharpUtils
     {
         public static void ConfigureWorkingDirectoryAndRemoting()
         {
-            string configFilePath = Assembly.GetEntryAssembly().Location;
-            string currentDir = Path.GetDirectoryName(configFilePath);
+            string assemblyPath = Assembly.GetEntryAssembly().Location;
+            string currentDir = Path.GetDirectoryName(assemblyPath);
             Directory.SetCurrentDirectory(currentDir);
 
             int retries = 0;
@@ -24,11 +24,11 @@ namespace CSharpUtils
             {
                 try
                 {
-                    RemotingConfiguration.Configure(configFilePath + ".config");
+                    RemotingConfiguration.Configure(assemblyPath + ".config");
                 }
                 catch (SystemException e)
                 {
-                    Trace.WriteLine(configFilePath + ".config: " + e.ToString());
+                    Trace.WriteLine(assemblyPath + ".config: " + e.ToString());
                     // hang around for a little while then retry.
                     Thread.Sleep(retries * 1000);
                     retries++;
