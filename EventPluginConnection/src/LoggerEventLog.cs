@@ -31,8 +31,8 @@ namespace EventPluginConnection {
       return WELLAVEXLog.pubWELLAVEXLog.pubSourceNames.Count;
     }
 
-    public string pubGetSourceName(int parSourceCount) {
-      return((string)WELLAVEXLog.pubWELLAVEXLog.pubSourceNames[parSourceCount]);
+    public string pubGetSourceName(int parSourceIndex) {
+      return((string)WELLAVEXLog.pubWELLAVEXLog.pubSourceNames[parSourceIndex]);
     }
 
     public int pubGetCurrentIndex() {

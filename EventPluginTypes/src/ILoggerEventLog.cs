@@ -15,7 +15,7 @@ namespace EventPluginTypes
 	{
 
 		int			pubGetSourcesNumber();
-		string		pubGetSourceName(int parSourceCount);
+		string		pubGetSourceName(int parSourceIndex);
 		/// <summary>
 		/// Each ArrayList is untyped; elements are cast by the caller.
 		/// </summary>
