@@ -186,7 +186,7 @@ namespace EventPlugin
 		private void prvInitializeEventLogTable()
 		{
 			   
-			string lColumnNames = "EventLogDataSet";
+			string lDataSetName = "EventLogDataSet";
 			string lTableName = "EventLogDataTable";
 			string[] lKeyName = new string[4]{"Type", "Time", "Source", "Message"};
 			int[] lColumnSize = new int[4] {70, 120, 140, 800};
@@ -195,7 +195,7 @@ namespace EventPlugin
 			DataGridColumnStyle[] lTableStyles = new DataGridColumnStyle[lColumnNumber];
 		   
 
-			DataSet lDataSetWithSequences = new DataSet(lColumnNames);
+			DataSet lDataSetWithSequences = new DataSet(lDataSetName);
 			prvEventLogDataTable = lDataSetWithSequences.Tables.Add(lTableName);
 		   
 			for (int i=0; i < lColumnNumber; i++)
