@@ -192,7 +192,7 @@ namespace EventPlugin
 			int[] lColumnSize = new int[4] {70, 120, 140, 800};
 			int lColumnNumber = lColumnSize.Length;
 
-			DataGridColumnStyle[] lTableStyles = new DataGridColumnStyle[lColumnNumber];
+			DataGridColumnStyle[] lColumnStyles = new DataGridColumnStyle[lColumnNumber];
 		   
 
 			DataSet lDataSetWithSequences = new DataSet(lDataSetName);
@@ -210,14 +210,14 @@ namespace EventPlugin
 				lColumnTextBox.HeaderText = lKeyName[i];
 				lColumnTextBox.MappingName = lKeyName[i];
 				lColumnTextBox.Width = lColumnSize[i];
-				lTableStyles[i] = lColumnTextBox;
+				lColumnStyles[i] = lColumnTextBox;
 			}
 
 			DataGridTableStyle lEventLogTableStyle = new DataGridTableStyle();
 			lEventLogTableStyle.HeaderForeColor = System.Drawing.SystemColors.ControlText;
 			lEventLogTableStyle.MappingName = lTableName;
 
-			lEventLogTableStyle.GridColumnStyles.AddRange(lTableStyles);
+			lEventLogTableStyle.GridColumnStyles.AddRange(lColumnStyles);
 			lEventLogTableStyle.HeaderBackColor = System.Drawing.Color.PowderBlue;
 			prvEventLogDataGrid.TableStyles.Add(lEventLogTableStyle);
 
