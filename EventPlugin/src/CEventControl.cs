@@ -195,8 +195,8 @@ namespace EventPlugin
 			DataGridColumnStyle[] lColumnStyles = new DataGridColumnStyle[lColumnNumber];
 		   
 
-			DataSet lDataSetWithSequences = new DataSet(lDataSetName);
-			prvEventLogDataTable = lDataSetWithSequences.Tables.Add(lTableName);
+			DataSet lEventLogDataSet = new DataSet(lDataSetName);
+			prvEventLogDataTable = lEventLogDataSet.Tables.Add(lTableName);
 		   
 			for (int i=0; i < lColumnNumber; i++)
 			{
