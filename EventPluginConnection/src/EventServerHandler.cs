@@ -17,7 +17,7 @@ namespace EventPluginConnection {
 
     public EventServerHandler() {
       pubEventServerHandler = this;
-      WELLAVEXLog locWELLAVEXLog = new WELLAVEXLog();
+      new WELLAVEXLog();
       WELLAVEXLog.pubWELLAVEXLog.pubEventLog.EntryWritten += new EntryWrittenEventHandler (pubEntryWrittenEventHandler);
     }
 
