@@ -186,17 +186,17 @@ namespace EventPlugin
 		private void prvInitializeEventLogTable()
 		{
 			   
-			string lColumnNames = "EventLogDataSet";
+			string lDataSetName = "EventLogDataSet";
 			string lTableName = "EventLogDataTable";
 			string[] lKeyName = new string[4]{"Type", "Time", "Source", "Message"};
 			int[] lColumnSize = new int[4] {70, 120, 140, 800};
 			int lColumnNumber = lColumnSize.Length;
 
-			DataGridColumnStyle[] lTableStyles = new DataGridColumnStyle[lColumnNumber];
+			DataGridColumnStyle[] lColumnStyles = new DataGridColumnStyle[lColumnNumber];
 		   
 
-			DataSet lDataSetWithSequences = new DataSet(lColumnNames);
-			prvEventLogDataTable = lDataSetWithSequences.Tables.Add(lTableName);
+			DataSet lEventLogDataSet = new DataSet(lDataSetName);
+			prvEventLogDataTable = lEventLogDataSet.Tables.Add(lTableName);
 		   
 			for (int i=0; i < lColumnNumber; i++)
 			{
@@ -210,14 +210,14 @@ namespace EventPlugin
 				lColumnTextBox.HeaderText = lKeyName[i];
 				lColumnTextBox.MappingName = lKeyName[i];
 				lColumnTextBox.Width = lColumnSize[i];
-				lTableStyles[i] = lColumnTextBox;
+				lColumnStyles[i] = lColumnTextBox;
 			}
 
 			DataGridTableStyle lEventLogTableStyle = new DataGridTableStyle();
 			lEventLogTableStyle.HeaderForeColor = System.Drawing.SystemColors.ControlText;
 			lEventLogTableStyle.MappingName = lTableName;
 
-			lEventLogTableStyle.GridColumnStyles.AddRange(lTableStyles);
+			lEventLogTableStyle.GridColumnStyles.AddRange(lColumnStyles);
 			lEventLogTableStyle.HeaderBackColor = System.Drawing.Color.PowderBlue;
 			prvEventLogDataGrid.TableStyles.Add(lEventLogTableStyle);
 
