@@ -5,8 +5,8 @@
 class Module1
 {
     [System.Runtime.InteropServices.DllImport("Kernel32", EntryPoint="GetPrivateProfileString")]
-    public static extern int GetPrivateProfileString(string s1, string s2, string s3, System.Text.StringBuilder s4, int l, string s5);
+    public static extern int GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, System.Text.StringBuilder lpReturnedString, int nSize, string lpFileName);
 
     [System.Runtime.InteropServices.DllImport("Kernel32", EntryPoint="WritePrivateProfileString")]
-    public static extern int WritePrivateProfileString(string s1, string s2, string s3, string s4);
+    public static extern int WritePrivateProfileString(string lpAppName, string lpKeyName, string lpString, string lpFileName);
 }
