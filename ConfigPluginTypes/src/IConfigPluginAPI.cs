@@ -136,7 +136,7 @@ namespace ConfigPluginTypes
 				{
 					// An empty or non-numeric maximum leaves int.MaxValue in place, so that side
 					// is unbounded; the minimum below works the same way.
-					locMaximum = int.Parse(this.pubParameterMaximum.ToString(),System.Globalization.NumberStyles.Integer);
+					locMaximum = int.Parse(this.pubParameterMaximum,System.Globalization.NumberStyles.Integer);
 
 				}
 				catch(System.Exception)
@@ -145,7 +145,7 @@ namespace ConfigPluginTypes
 
 				try
 				{
-					locMinimum = int.Parse(this.pubParameterMinimum.ToString(),System.Globalization.NumberStyles.Integer);
+					locMinimum = int.Parse(this.pubParameterMinimum,System.Globalization.NumberStyles.Integer);
 				}
 				catch(System.Exception)
 				{
@@ -154,7 +154,7 @@ namespace ConfigPluginTypes
 				{  
 					// Text that does not parse as an int is returned as entered, neither clamped
 					// nor rejected.
-					locValue = int.Parse(parValue.ToString(),System.Globalization.NumberStyles.Integer);
+					locValue = int.Parse(parValue,System.Globalization.NumberStyles.Integer);
 				}
 				catch(System.Exception)
 				{
