@@ -21,7 +21,7 @@ namespace F16WGainWPF
 
             if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                // SetSerialLog ожидает ref, поэтому используем временную переменную
+                // SetSerialLog takes the path by ref, hence the local copy
                 string path = sfd.FileName;
                 gainControl.SetSerialLog(ref path);
             }
