@@ -125,12 +125,12 @@ namespace F16WGainWPF
              if (BoostChanged != null) BoostChanged(this, (bool)(chkBoost.IsChecked is bool && ((bool)chkBoost.IsChecked == true)));
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Apply_Click(object sender, RoutedEventArgs e)
         {
             if (ApplySettings != null) ApplySettings(this);
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Revert_Click(object sender, RoutedEventArgs e)
         {
             if (RevertSettings != null) RevertSettings(this);
         }
