@@ -122,7 +122,7 @@ namespace F16WGainWPF
 
         private void chkBoost_Checked(object sender, RoutedEventArgs e)
         {
-             if (BoostChanged != null) BoostChanged(this, (bool)(chkBoost.IsChecked is bool && ((bool)chkBoost.IsChecked == true)));
+             if (BoostChanged != null) BoostChanged(this, chkBoost.IsChecked is bool && ((bool)chkBoost.IsChecked == true));
         }
 
         private void Apply_Click(object sender, RoutedEventArgs e)
