@@ -411,7 +411,7 @@ namespace ServiceManager {
         private void prvServiceDataGridView_CellContentClick (object sender, DataGridViewCellEventArgs e){
         }
 
-        private void checkBox1_CheckedChanged (object sender, EventArgs e){
+        private void prvInterrupt_CheckedChanged (object sender, EventArgs e){
         }
 
         //-----------------------------------------------------------------------------
@@ -527,7 +527,7 @@ namespace ServiceManager {
             this.prvInterrupt.TabIndex = 6;
             this.prvInterrupt.Text = "Forcibly close services failing to stop";
             this.prvInterrupt.UseVisualStyleBackColor = true;
-            this.prvInterrupt.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+            this.prvInterrupt.CheckedChanged += new System.EventHandler(this.prvInterrupt_CheckedChanged);
             // 
             // prvInterruptPB
             // 
