@@ -122,15 +122,15 @@ namespace F16WGainWPF
 
         private void chkBoost_Checked(object sender, RoutedEventArgs e)
         {
-             if (BoostChanged != null) BoostChanged(this, (bool)(chkBoost.IsChecked is bool && ((bool)chkBoost.IsChecked == true)));
+             if (BoostChanged != null) BoostChanged(this, chkBoost.IsChecked is bool && ((bool)chkBoost.IsChecked == true));
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Apply_Click(object sender, RoutedEventArgs e)
         {
             if (ApplySettings != null) ApplySettings(this);
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Revert_Click(object sender, RoutedEventArgs e)
         {
             if (RevertSettings != null) RevertSettings(this);
         }
