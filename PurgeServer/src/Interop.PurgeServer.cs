@@ -342,7 +342,7 @@ namespace PurgeServer
         /// <summary>
         ///Add PurgeLine Event handler
         ///</summary>
-        public void add_PurgeLine(IPurgeEvents_PurgeLineEventHandler parHandler) {
+        public void add_PurgeLine(IPurgeEvents_PurgeLineEventHandler eventSink) {
             // Adding and removing share this lock. The list, the connection point and the cookies
             // are therefore not changed by two callers at once.
             lock (this) {
@@ -361,10 +361,10 @@ namespace PurgeServer
                 // This cookie must be kept on the sink, because the remove methods find the
                 // subscription again only through it.
                 sinkHelper.m_dwCookie = tempInt;
-                // Combining with the still-null field gives back parHandler itself. So each sink carries
+                // Combining with the still-null field gives back eventSink itself. So each sink carries
                 // exactly one handler for exactly one event, and the other four delegate fields
                 // stay null.
-                sinkHelper.m_PurgeLineDelegate = ((IPurgeEvents_PurgeLineEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeLineDelegate, parHandler)));
+                sinkHelper.m_PurgeLineDelegate = ((IPurgeEvents_PurgeLineEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeLineDelegate, eventSink)));
                 this.m_aEventSinkHelpers.Add(sinkHelper);
             }
         }
@@ -372,7 +372,7 @@ namespace PurgeServer
         /// <summary>
         ///Remove PurgeLine Event handler
         ///</summary>
-        public void remove_PurgeLine(IPurgeEvents_PurgeLineEventHandler parHandler) {
+        public void remove_PurgeLine(IPurgeEvents_PurgeLineEventHandler eventSink) {
             lock (this) {
                 // A null list means either no handler was ever added or the last one has been
                 // removed. Removing in that state, or removing a handler that was never added,
@@ -387,7 +387,7 @@ namespace PurgeServer
                         // Delegate equality compares target and method. A handler built afresh
                         // from the same instance method therefore matches the one that was added.
                         if (((sinkHelper.m_PurgeLineDelegate != null) 
-                                    && (sinkHelper.m_PurgeLineDelegate.Equals(parHandler) == true))) {
+                                    && (sinkHelper.m_PurgeLineDelegate.Equals(eventSink) == true))) {
                             this.m_aEventSinkHelpers.RemoveAt(intIndex);
                             // The cookie recorded when the sink was advised is what tells the
                             // server which sink to drop.
@@ -411,7 +411,7 @@ namespace PurgeServer
         /// <summary>
         ///Add PurgeDrive Event handler
         ///</summary>
-        public void add_PurgeDrive(IPurgeEvents_PurgeDriveEventHandler parHandler) {
+        public void add_PurgeDrive(IPurgeEvents_PurgeDriveEventHandler eventSink) {
             // This follows the same steps as add_PurgeLine, except that only the PurgeDrive field
             // of the new sink is set.
             lock (this) {
@@ -422,7 +422,7 @@ namespace PurgeServer
                 int tempInt = 0;
                 this.m_ConnectionPoint.Advise(sinkHelper, out tempInt);
                 sinkHelper.m_dwCookie = tempInt;
-                sinkHelper.m_PurgeDriveDelegate = ((IPurgeEvents_PurgeDriveEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeDriveDelegate, parHandler)));
+                sinkHelper.m_PurgeDriveDelegate = ((IPurgeEvents_PurgeDriveEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeDriveDelegate, eventSink)));
                 this.m_aEventSinkHelpers.Add(sinkHelper);
             }
         }
@@ -430,7 +430,7 @@ namespace PurgeServer
         /// <summary>
         ///Remove PurgeDrive Event handler
         ///</summary>
-        public void remove_PurgeDrive(IPurgeEvents_PurgeDriveEventHandler parHandler) {
+        public void remove_PurgeDrive(IPurgeEvents_PurgeDriveEventHandler eventSink) {
             // Only sinks whose PurgeDrive field matches can be removed here. A handler added for
             // another event is never touched.
             lock (this) {
@@ -439,7 +439,7 @@ namespace PurgeServer
                     for (int intIndex = 0; (intIndex < intCount); intIndex = (intIndex + 1)) {
                         IPurgeEvents_SinkHelper sinkHelper = ((IPurgeEvents_SinkHelper)(this.m_aEventSinkHelpers[intIndex]));
                         if (((sinkHelper.m_PurgeDriveDelegate != null) 
-                                    && (sinkHelper.m_PurgeDriveDelegate.Equals(parHandler) == true))) {
+                                    && (sinkHelper.m_PurgeDriveDelegate.Equals(eventSink) == true))) {
                             this.m_aEventSinkHelpers.RemoveAt(intIndex);
                             this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                             if ((intCount == 1)) {
@@ -457,7 +457,7 @@ namespace PurgeServer
         /// <summary>
         ///Add Purge Event handler
         ///</summary>
-        public void add_Purge(IPurgeEvents_PurgeEventHandler parHandler) {
+        public void add_Purge(IPurgeEvents_PurgeEventHandler eventSink) {
             // This follows the same steps as add_PurgeLine, except that only the Purge field of
             // the new sink is set.
             lock (this) {
@@ -468,7 +468,7 @@ namespace PurgeServer
                 int tempInt = 0;
                 this.m_ConnectionPoint.Advise(sinkHelper, out tempInt);
                 sinkHelper.m_dwCookie = tempInt;
-                sinkHelper.m_PurgeDelegate = ((IPurgeEvents_PurgeEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeDelegate, parHandler)));
+                sinkHelper.m_PurgeDelegate = ((IPurgeEvents_PurgeEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeDelegate, eventSink)));
                 this.m_aEventSinkHelpers.Add(sinkHelper);
             }
         }
@@ -476,7 +476,7 @@ namespace PurgeServer
         /// <summary>
         ///Remove Purge Event handler
         ///</summary>
-        public void remove_Purge(IPurgeEvents_PurgeEventHandler parHandler) {
+        public void remove_Purge(IPurgeEvents_PurgeEventHandler eventSink) {
             // Only sinks whose Purge field matches can be removed here. The list and the
             // connection point are shared with the other four events.
             lock (this) {
@@ -485,7 +485,7 @@ namespace PurgeServer
                     for (int intIndex = 0; (intIndex < intCount); intIndex = (intIndex + 1)) {
                         IPurgeEvents_SinkHelper sinkHelper = ((IPurgeEvents_SinkHelper)(this.m_aEventSinkHelpers[intIndex]));
                         if (((sinkHelper.m_PurgeDelegate != null) 
-                                    && (sinkHelper.m_PurgeDelegate.Equals(parHandler) == true))) {
+                                    && (sinkHelper.m_PurgeDelegate.Equals(eventSink) == true))) {
                             this.m_aEventSinkHelpers.RemoveAt(intIndex);
                             this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                             if ((intCount == 1)) {
@@ -503,7 +503,7 @@ namespace PurgeServer
         /// <summary>
         ///Add PurgeDrivesNumber Event handler
         ///</summary>
-        public void add_PurgeDrivesNumber(IPurgeEvents_PurgeDrivesNumberEventHandler parHandler) {
+        public void add_PurgeDrivesNumber(IPurgeEvents_PurgeDrivesNumberEventHandler eventSink) {
             // This follows the same steps as add_PurgeLine, except that only the PurgeDrivesNumber
             // field of the new sink is set.
             lock (this) {
@@ -514,7 +514,7 @@ namespace PurgeServer
                 int tempInt = 0;
                 this.m_ConnectionPoint.Advise(sinkHelper, out tempInt);
                 sinkHelper.m_dwCookie = tempInt;
-                sinkHelper.m_PurgeDrivesNumberDelegate = ((IPurgeEvents_PurgeDrivesNumberEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeDrivesNumberDelegate, parHandler)));
+                sinkHelper.m_PurgeDrivesNumberDelegate = ((IPurgeEvents_PurgeDrivesNumberEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeDrivesNumberDelegate, eventSink)));
                 this.m_aEventSinkHelpers.Add(sinkHelper);
             }
         }
@@ -522,7 +522,7 @@ namespace PurgeServer
         /// <summary>
         ///Remove PurgeDrivesNumber Event handler
         ///</summary>
-        public void remove_PurgeDrivesNumber(IPurgeEvents_PurgeDrivesNumberEventHandler parHandler) {
+        public void remove_PurgeDrivesNumber(IPurgeEvents_PurgeDrivesNumberEventHandler eventSink) {
             // Only sinks whose PurgeDrivesNumber field matches can be removed here. Removing the
             // last sink of any event releases the shared connection point.
             lock (this) {
@@ -531,7 +531,7 @@ namespace PurgeServer
                     for (int intIndex = 0; (intIndex < intCount); intIndex = (intIndex + 1)) {
                         IPurgeEvents_SinkHelper sinkHelper = ((IPurgeEvents_SinkHelper)(this.m_aEventSinkHelpers[intIndex]));
                         if (((sinkHelper.m_PurgeDrivesNumberDelegate != null) 
-                                    && (sinkHelper.m_PurgeDrivesNumberDelegate.Equals(parHandler) == true))) {
+                                    && (sinkHelper.m_PurgeDrivesNumberDelegate.Equals(eventSink) == true))) {
                             this.m_aEventSinkHelpers.RemoveAt(intIndex);
                             this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                             if ((intCount == 1)) {
@@ -549,7 +549,7 @@ namespace PurgeServer
         /// <summary>
         ///Add PurgeLinesNumber Event handler
         ///</summary>
-        public void add_PurgeLinesNumber(IPurgeEvents_PurgeLinesNumberEventHandler parHandler) {
+        public void add_PurgeLinesNumber(IPurgeEvents_PurgeLinesNumberEventHandler eventSink) {
             // This follows the same steps as add_PurgeLine, except that only the PurgeLinesNumber
             // field of the new sink is set.
             lock (this) {
@@ -560,7 +560,7 @@ namespace PurgeServer
                 int tempInt = 0;
                 this.m_ConnectionPoint.Advise(sinkHelper, out tempInt);
                 sinkHelper.m_dwCookie = tempInt;
-                sinkHelper.m_PurgeLinesNumberDelegate = ((IPurgeEvents_PurgeLinesNumberEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeLinesNumberDelegate, parHandler)));
+                sinkHelper.m_PurgeLinesNumberDelegate = ((IPurgeEvents_PurgeLinesNumberEventHandler)(System.Delegate.Combine(sinkHelper.m_PurgeLinesNumberDelegate, eventSink)));
                 this.m_aEventSinkHelpers.Add(sinkHelper);
             }
         }
@@ -568,7 +568,7 @@ namespace PurgeServer
         /// <summary>
         ///Remove PurgeLinesNumber Event handler
         ///</summary>
-        public void remove_PurgeLinesNumber(IPurgeEvents_PurgeLinesNumberEventHandler parHandler) {
+        public void remove_PurgeLinesNumber(IPurgeEvents_PurgeLinesNumberEventHandler eventSink) {
             // Only sinks whose PurgeLinesNumber field matches can be removed here. Removing the
             // last sink of any event releases the shared connection point.
             lock (this) {
@@ -577,7 +577,7 @@ namespace PurgeServer
                     for (int intIndex = 0; (intIndex < intCount); intIndex = (intIndex + 1)) {
                         IPurgeEvents_SinkHelper sinkHelper = ((IPurgeEvents_SinkHelper)(this.m_aEventSinkHelpers[intIndex]));
                         if (((sinkHelper.m_PurgeLinesNumberDelegate != null) 
-                                    && (sinkHelper.m_PurgeLinesNumberDelegate.Equals(parHandler) == true))) {
+                                    && (sinkHelper.m_PurgeLinesNumberDelegate.Equals(eventSink) == true))) {
                             this.m_aEventSinkHelpers.RemoveAt(intIndex);
                             this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                             if ((intCount == 1)) {
@@ -602,11 +602,11 @@ namespace PurgeServer
 
         event IPurgeEvents_PurgeLinesNumberEventHandler IPurgeEvents_Event.PurgeLinesNumber { add { add_PurgeLinesNumber(value); } remove { remove_PurgeLinesNumber(value); } }
 
-        public IPurgeEvents_EventProvider(object parConnectionPointContainer) {
+        public IPurgeEvents_EventProvider(object RCWObj) {
             // The container is held only weakly, so this provider does not keep the COM object
             // alive. Init relies on Target still being the live object when the first handler is
             // added.
-            this.m_wkConnectionPointContainer = new WeakReference(((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(parConnectionPointContainer)), false);
+            this.m_wkConnectionPointContainer = new WeakReference(((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(RCWObj)), false);
         }
         
         public void Dispose() {
