@@ -14,19 +14,19 @@ namespace BraneNo
         #region Imports
         [DllImport("KERNEL32.DLL")]
         public static extern int GetPrivateProfileString(
-            string s1,
-            string s2,
-            string s3,
-            System.Text.StringBuilder s4,
-            int l,
-            string s5);
+            string lpAppName,
+            string lpKeyName,
+            string lpDefault,
+            System.Text.StringBuilder lpReturnedString,
+            int nSize,
+            string lpFileName);
 
         [DllImport("KERNEL32.DLL")]
         public static extern int WritePrivateProfileString(
-            string s1,
-            string s2,
-            string s3,
-            string s4);
+            string lpAppName,
+            string lpKeyName,
+            string lpString,
+            string lpFileName);
 
         #endregion
         private System.ServiceProcess.ServiceInstaller serviceInstaller;
