@@ -12,7 +12,7 @@ namespace EventPlugin
 	public class CPlugin : MarshalByRefObject, Common.IPlugin, IEventPluginControl
     {
 		//
-		// IEventPluginControl Methods 
+		// IPlugin Methods 
 		//
 		public Control GetControl()
 		{
@@ -80,7 +80,7 @@ namespace EventPlugin
 		}
 
 		//
-		// Not IEventPluginControl Methods 
+		// IEventPluginControl Methods 
 		//
 		public void pubSetLoggerEventLogInterface(ILoggerEventLog parILoggerEventLog)
 		{
